@@ -5,8 +5,8 @@ namespace Basket
 	using System.Linq;
 	using Microsoft.Xna.Framework.Graphics;
 	using Microsoft.Xna.Framework;
-	using Collision.Dimensions;
-	using Maximinus.Drawing3D;
+	using static Collision.Dimensions;
+	using static Maximinus.Drawing3D;
 
 	public class Filet
 	{

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Maximinus;
 using Maximinus.Menus;
-using Maximinus.Utils.Input;
+using static Maximinus.Utils.Input;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
@@ -296,7 +296,7 @@ namespace Basket
 			ChangeFocus((int)ScreenID.Exit);
 		}
 		
-		public void GotoPressA(bool isEndGame)
+		public void GotoPressA(bool isEndGame = false)
 		{
 			if (isEndGame)
 			{

@@ -2,7 +2,6 @@ namespace Basket
 {
 	using Microsoft.Xna.Framework;
 	using Microsoft.Xna.Framework.Graphics;
-	using Collision.Physics;
 
 	public class GameState
 	{

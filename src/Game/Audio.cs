@@ -11,7 +11,7 @@ namespace Basket
         const string contentDir = "Audio/";
         const float MusicVolume = 0.6f;
 
-        public enum SFXIDGlobal { Jingle1, Laugh, Net, Buzz, CheersSmall, CheersBig, Dunk, MenuOn, MenuOff, Click, Organ1, Organ2, Organ3, COUNT }
+        public enum SFXIDGlobal { Jingle1, Laugh, Net, Buzz, CheersSmall, CheersBig, Dunk, MenuOn, MenuOff, Click, Organ1, Organ2, Organ3, ReboundBackboardLeft, ReboundBackboardRight, COUNT }
 
         static List<SoundEffect>[] soundsGlobal = new List<SoundEffect>[(int)SFXIDGlobal.COUNT];
         public static bool loaded = false;
@@ -185,6 +185,10 @@ namespace Basket
             soundsGlobal[(int)SFXIDGlobal.Organ2].Add(content.Load<SoundEffect>(contentDir + "organ2"));
             soundsGlobal[(int)SFXIDGlobal.Organ3] = new List<SoundEffect>();
             soundsGlobal[(int)SFXIDGlobal.Organ3].Add(content.Load<SoundEffect>(contentDir + "organ3"));
+            soundsGlobal[(int)SFXIDGlobal.ReboundBackboardLeft] = new List<SoundEffect>();
+            soundsGlobal[(int)SFXIDGlobal.ReboundBackboardLeft].Add(content.Load<SoundEffect>(contentDir + "reboundBackboardLeft"));
+            soundsGlobal[(int)SFXIDGlobal.ReboundBackboardRight] = new List<SoundEffect>();
+            soundsGlobal[(int)SFXIDGlobal.ReboundBackboardRight].Add(content.Load<SoundEffect>(contentDir + "reboundBackboardRight"));
 
             song = content.Load<SoundEffect>(contentDir + "song").CreateInstance();
             song.Volume = MusicVolume;

@@ -1,4 +1,4 @@
-using Collision.Dimensions;
+using static Basket.Collision.Dimensions;
 using Maximinus;
 using Microsoft.Xna.Framework;
 using System;

@@ -5,7 +5,7 @@ namespace Basket
 {
     public class PlayerState
     {
-        public enum ID { INIT, CHOOSING, SHOOTING, WATCHING_SHOT, TRANSITION, END_GAME }
+        public enum ID { INIT, CHOOSING, SHOOTING, WATCHING_SHOT, TRANSITION, END_GAME, END_TURN }
         private ID current, previous;
         public ID Current { get { return current; } }
         public ID Previous { get { return previous; } }

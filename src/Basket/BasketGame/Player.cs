@@ -6,7 +6,7 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
 using Maximinus;
-using Basket.Collision.Dimensions;
+using static Basket.Collision.Dimensions;
 
 namespace Basket
 {

@@ -390,7 +390,7 @@ namespace Basket
                else if (GameState.IsPlaying && player.Enabled && player.state.IsPlaying) endGame = false;
             }
 
-            if (endGame)
+            if (endGame && GameState.IsPlaying)
             {
                Managers.callbacks.EndGame(gameTime, Player.WinnerIndex);
 
@@ -414,6 +414,7 @@ namespace Basket
             if (!countdown.IsTimerFinished && !player.ball.Alive)
             {
                player.state.ChangeTo(PlayerState.ID.END_TURN);
+               Managers.callbacks.ResetShoot(player.Index, player.state.AvatarPos, true);
             }
          }
 
@@ -431,7 +432,7 @@ namespace Basket
                switch (ChooseAvatar.Type)
                {
                   case ChooseAvatar.TypeValue.EndDunkContest:
-                     for (var i = 0; i < Player.MaxPlayerCount; i++)
+                     for (var i = 0; i < Player.MaxPlayers; i++)
                      {
                         Player player = Player.All[i];
                         if (!player.Enabled && Managers.dunk.IsDunkerInContest(i))

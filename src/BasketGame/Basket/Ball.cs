@@ -4,7 +4,7 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Maximinus;
-using AvatarBasket;
+using static Basket.AvatarBasket;
 
 
 namespace Basket
@@ -101,7 +101,7 @@ namespace Basket
 		}
 		#endregion
 		
-		public void Reset(PlayerIndex myIndex, bool isPlaying, float XValueIfNotRandom)
+		public void Reset(PlayerIndex myIndex, bool isPlaying = false, float XValueIfNotRandom = 0)
 		{
 			this.myIndex 				= myIndex;
 			this.previousLaunch 		= this.launchPos;
