@@ -1,0 +1,89 @@
+// Stand-in for XNA 3.1's Microsoft.Xna.Framework.Graphics.SpriteBatch: draws nothing; each batch drawn to the screen becomes one line of text (its texts and texture names), printed when it changes.
+using System;
+using System.Collections.Generic;
+
+namespace Microsoft.Xna.Framework.Graphics
+{
+    public enum SpriteBlendMode { None = 0, AlphaBlend = 1, Additive = 2 }
+    public enum SpriteSortMode { Deferred = 0, Immediate = 1, Texture = 2, BackToFront = 3, FrontToBack = 4 }
+    public enum SaveStateMode { None = 0, SaveState = 1 }
+    public enum SpriteEffects { None = 0 }
+
+    public class SpriteBatch
+    {
+        private static readonly object sync = new object();
+        private static string lastScreen;
+        private readonly List<string> items = new List<string>();
+
+        public SpriteBatch(GraphicsDevice graphicsDevice)
+        {
+            GraphicsDevice = graphicsDevice;
+        }
+
+        public static string LastScreen
+        {
+            get { lock (sync) return lastScreen; }
+        }
+
+        public GraphicsDevice GraphicsDevice { get; private set; }
+
+        public void Begin(SpriteBlendMode blendMode, SpriteSortMode sortMode, SaveStateMode stateMode)
+        {
+            items.Clear();
+        }
+
+        public void End()
+        {
+            if (GraphicsDevice.renderTarget != null)
+            {
+                return;
+            }
+            string screen = string.Join(" | ", items);
+            lock (sync)
+            {
+                if (screen != lastScreen)
+                {
+                    lastScreen = screen;
+                    Console.WriteLine(screen);
+                }
+            }
+        }
+
+        public void Draw(Texture2D texture, Rectangle destinationRectangle, Color color)
+        {
+            Add(texture);
+        }
+
+        public void Draw(Texture2D texture, Rectangle destinationRectangle, Rectangle? sourceRectangle, Color color)
+        {
+            Add(texture);
+        }
+
+        public void Draw(Texture2D texture, Rectangle destinationRectangle, Rectangle? sourceRectangle, Color color, float rotation, Vector2 origin, SpriteEffects effects, float layerDepth)
+        {
+            Add(texture);
+        }
+
+        public void Draw(Texture2D texture, Vector2 position, Rectangle? sourceRectangle, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth)
+        {
+            Add(texture);
+        }
+
+        public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color)
+        {
+            string shown = string.Join(" ", text.Replace("\r\n", " / ").Replace("\n", " / ").Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            if (shown.Length > 0)
+            {
+                items.Add(shown);
+            }
+        }
+
+        private void Add(Texture2D texture)
+        {
+            if (!string.IsNullOrEmpty(texture.Name))
+            {
+                items.Add(texture.Name);
+            }
+        }
+    }
+}
