@@ -66,6 +66,5 @@ namespace Microsoft.Xna.Framework.Graphics
         public bool Equals(Color other) { return packedValue == other.packedValue; }
         public override bool Equals(object obj) { return obj is Color && this == (Color)obj; }
         public override int GetHashCode() { return packedValue.GetHashCode(); }
-        public override string ToString() { return "{R:" + R + " G:" + G + " B:" + B + " A:" + A + "}"; }
     }
 }

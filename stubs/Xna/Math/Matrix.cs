@@ -38,12 +38,6 @@ namespace Microsoft.Xna.Framework
 
         public static Matrix Identity { get { return FromNumerics(Matrix4x4.Identity); } }
 
-        public Vector3 Translation
-        {
-            get { return new Vector3(M41, M42, M43); }
-            set { M41 = value.X; M42 = value.Y; M43 = value.Z; }
-        }
-
         public static Matrix CreateScale(float scale)
         {
             return FromNumerics(Matrix4x4.CreateScale(scale));
@@ -123,6 +117,5 @@ namespace Microsoft.Xna.Framework
         public bool Equals(Matrix other) { return this == other; }
         public override bool Equals(object obj) { return obj is Matrix && this == (Matrix)obj; }
         public override int GetHashCode() { return ToNumerics().GetHashCode(); }
-        public override string ToString() { return ToNumerics().ToString(); }
     }
 }

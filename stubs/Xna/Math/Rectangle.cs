@@ -28,7 +28,6 @@ namespace Microsoft.Xna.Framework
         public bool Equals(Point other) { return this == other; }
         public override bool Equals(object obj) { return obj is Point && this == (Point)obj; }
         public override int GetHashCode() { return HashCode.Combine(X, Y); }
-        public override string ToString() { return "{X:" + X + " Y:" + Y + "}"; }
     }
 
     public struct Rectangle : IEquatable<Rectangle>
@@ -48,16 +47,9 @@ namespace Microsoft.Xna.Framework
 
         public static Rectangle Empty { get { return new Rectangle(); } }
 
-        public int Left { get { return X; } }
         public int Right { get { return X + Width; } }
-        public int Top { get { return Y; } }
         public int Bottom { get { return Y + Height; } }
         public Point Center { get { return new Point(X + Width / 2, Y + Height / 2); } }
-
-        public bool Contains(int x, int y)
-        {
-            return x >= X && x < X + Width && y >= Y && y < Y + Height;
-        }
 
         public static bool operator ==(Rectangle a, Rectangle b) { return a.X == b.X && a.Y == b.Y && a.Width == b.Width && a.Height == b.Height; }
         public static bool operator !=(Rectangle a, Rectangle b) { return !(a == b); }
@@ -65,6 +57,5 @@ namespace Microsoft.Xna.Framework
         public bool Equals(Rectangle other) { return this == other; }
         public override bool Equals(object obj) { return obj is Rectangle && this == (Rectangle)obj; }
         public override int GetHashCode() { return HashCode.Combine(X, Y, Width, Height); }
-        public override string ToString() { return "{X:" + X + " Y:" + Y + " Width:" + Width + " Height:" + Height + "}"; }
     }
 }

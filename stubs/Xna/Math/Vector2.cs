@@ -14,13 +14,8 @@ namespace Microsoft.Xna.Framework
             Y = y;
         }
 
-        public Vector2(float value) : this(value, value)
-        {
-        }
-
         public static Vector2 Zero { get { return new Vector2(0f, 0f); } }
         public static Vector2 One { get { return new Vector2(1f, 1f); } }
-        public static Vector2 UnitX { get { return new Vector2(1f, 0f); } }
         public static Vector2 UnitY { get { return new Vector2(0f, 1f); } }
 
         public float Length()
@@ -48,16 +43,6 @@ namespace Microsoft.Xna.Framework
             return (a - b).Length();
         }
 
-        public static float Dot(Vector2 a, Vector2 b)
-        {
-            return a.X * b.X + a.Y * b.Y;
-        }
-
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float amount)
-        {
-            return a + (b - a) * amount;
-        }
-
         public static Vector2 Transform(Vector2 v, Matrix m)
         {
             return new Vector2(v.X * m.M11 + v.Y * m.M21 + m.M41, v.X * m.M12 + v.Y * m.M22 + m.M42);
@@ -77,6 +62,5 @@ namespace Microsoft.Xna.Framework
         public bool Equals(Vector2 other) { return this == other; }
         public override bool Equals(object obj) { return obj is Vector2 && this == (Vector2)obj; }
         public override int GetHashCode() { return HashCode.Combine(X, Y); }
-        public override string ToString() { return "{X:" + X + " Y:" + Y + "}"; }
     }
 }

@@ -16,24 +16,12 @@ namespace Microsoft.Xna.Framework
             Z = z;
         }
 
-        public Vector3(float value) : this(value, value, value)
-        {
-        }
-
-        public Vector3(Vector2 value, float z) : this(value.X, value.Y, z)
-        {
-        }
-
         public static Vector3 Zero { get { return new Vector3(0f, 0f, 0f); } }
         public static Vector3 One { get { return new Vector3(1f, 1f, 1f); } }
         public static Vector3 UnitX { get { return new Vector3(1f, 0f, 0f); } }
         public static Vector3 UnitY { get { return new Vector3(0f, 1f, 0f); } }
         public static Vector3 UnitZ { get { return new Vector3(0f, 0f, 1f); } }
         public static Vector3 Up { get { return new Vector3(0f, 1f, 0f); } }
-        public static Vector3 Down { get { return new Vector3(0f, -1f, 0f); } }
-        public static Vector3 Right { get { return new Vector3(1f, 0f, 0f); } }
-        public static Vector3 Left { get { return new Vector3(-1f, 0f, 0f); } }
-        public static Vector3 Forward { get { return new Vector3(0f, 0f, -1f); } }
         public static Vector3 Backward { get { return new Vector3(0f, 0f, 1f); } }
 
         public float Length()
@@ -56,24 +44,9 @@ namespace Microsoft.Xna.Framework
             return value / value.Length();
         }
 
-        public static float Distance(Vector3 a, Vector3 b)
-        {
-            return (a - b).Length();
-        }
-
-        public static float Dot(Vector3 a, Vector3 b)
-        {
-            return a.X * b.X + a.Y * b.Y + a.Z * b.Z;
-        }
-
         public static Vector3 Cross(Vector3 a, Vector3 b)
         {
             return new Vector3(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
-        }
-
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float amount)
-        {
-            return a + (b - a) * amount;
         }
 
         public static Vector3 Transform(Vector3 v, Matrix m)
@@ -82,14 +55,6 @@ namespace Microsoft.Xna.Framework
                 v.X * m.M11 + v.Y * m.M21 + v.Z * m.M31 + m.M41,
                 v.X * m.M12 + v.Y * m.M22 + v.Z * m.M32 + m.M42,
                 v.X * m.M13 + v.Y * m.M23 + v.Z * m.M33 + m.M43);
-        }
-
-        public static Vector3 TransformNormal(Vector3 v, Matrix m)
-        {
-            return new Vector3(
-                v.X * m.M11 + v.Y * m.M21 + v.Z * m.M31,
-                v.X * m.M12 + v.Y * m.M22 + v.Z * m.M32,
-                v.X * m.M13 + v.Y * m.M23 + v.Z * m.M33);
         }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.X + b.X, a.Y + b.Y, a.Z + b.Z); }
@@ -106,6 +71,5 @@ namespace Microsoft.Xna.Framework
         public bool Equals(Vector3 other) { return this == other; }
         public override bool Equals(object obj) { return obj is Vector3 && this == (Vector3)obj; }
         public override int GetHashCode() { return HashCode.Combine(X, Y, Z); }
-        public override string ToString() { return "{X:" + X + " Y:" + Y + " Z:" + Z + "}"; }
     }
 }

@@ -37,6 +37,5 @@ namespace Microsoft.Xna.Framework
         public bool Equals(Vector4 other) { return this == other; }
         public override bool Equals(object obj) { return obj is Vector4 && this == (Vector4)obj; }
         public override int GetHashCode() { return HashCode.Combine(X, Y, Z, W); }
-        public override string ToString() { return "{X:" + X + " Y:" + Y + " Z:" + Z + " W:" + W + "}"; }
     }
 }

@@ -1,0 +1,19 @@
+using Xunit;
+using static Basket.Tests.GameDriver;
+
+namespace Basket.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void PressAPicksThePadAndShowsTheMainMenuWithTheTrialOverlay()
+        {
+            ToMainMenu();
+            Assert.Contains(Screens, s => s.Contains("Models/maximinus"));
+            Assert.Contains(Screens, s => s.Contains("Models/PressA"));
+            Assert.True(Managers.input.PadIndexFound);
+            Assert.Equal(Microsoft.Xna.Framework.PlayerIndex.One, Managers.input.PlayerIndexSingle);
+            Assert.True(Shows("Slam Dunk") && Shows("Shooting") && Shows("Credits") && Shows("Trial Mode"));
+        }
+    }
+}
