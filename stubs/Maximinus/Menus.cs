@@ -11,7 +11,7 @@ namespace Maximinus.Menus
 
     public abstract class MenuEntry
     {
-        public int Id;
+        internal int Id;
         public bool Selectable = true;
         internal readonly SpriteFont Font;
         internal readonly int Position;

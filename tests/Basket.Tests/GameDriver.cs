@@ -15,6 +15,7 @@ namespace Basket.Tests
         public static readonly BasketGame Game = new BasketGame();
         public static readonly List<string> Screens = new List<string>();
         public static Action AfterTick;
+        public static GameTime Time { get { return (GameTime)typeof(Microsoft.Xna.Framework.Game).GetField("gameTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Game); } }
 
         public static void Tick(int count = 1)
         {
@@ -36,7 +37,7 @@ namespace Basket.Tests
         public static void Press(Buttons button, PlayerIndex pad = PlayerIndex.One)
         {
             GamePad.Press(pad, button);
-            Tick(8);
+            Tick(12);
         }
 
         public static bool Shows(string text)

@@ -34,7 +34,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
         private static byte ToByte(float value)
         {
-            return (byte)Math.Round(Math.Clamp(value, 0f, 1f) * 255f);
+            return (byte)(Math.Clamp(value, 0f, 1f) * 255f + 0.5f);
         }
 
         public uint PackedValue { get { return packedValue; } set { packedValue = value; } }

@@ -22,7 +22,8 @@ namespace Microsoft.Xna.Framework
 
         public static float Clamp(float value, float min, float max)
         {
-            return value > max ? max : (value < min ? min : value);
+            value = value > max ? max : value;
+            return value < min ? min : value;
         }
 
         public static float SmoothStep(float value1, float value2, float amount)

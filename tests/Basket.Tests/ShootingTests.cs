@@ -1,0 +1,78 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+using static Basket.Tests.GameDriver;
+
+namespace Basket.Tests
+{
+    public class ShootingTests
+    {
+        const float PressStep = 4 * 0.42f;
+
+        // Picks the d-pad presses whose ghost (the top of the throw) makes the ball come down through the ring.
+        static void Aim(Player player)
+        {
+            Vector3 launch = player.ball.LaunchPos, ghost = player.ball.GhostPos;
+            int bestLeft = 0, bestUp = 0;
+            float bestError = float.MaxValue;
+            for (int left = -6; left <= 14; left++)
+                for (int up = 1; up <= 6; up++)
+                {
+                    float x = MathHelper.Clamp(ghost.X - left * PressStep, 1, Ball.Xlim.Y), y = ghost.Y + up * PressStep;
+                    if (x >= launch.X) continue;
+                    float s = (float)Math.Sqrt((y - 8.826f) / (y - launch.Y));
+                    float error = Math.Abs(x + s * (x - launch.X) - 1.208f);
+                    if (error < bestError) { bestError = error; bestLeft = left; bestUp = up; }
+                }
+            for (int i = 0; i < bestUp; i++) Press(Buttons.DPadUp);
+            for (int i = 0; i < Math.Abs(bestLeft); i++) Press(bestLeft > 0 ? Buttons.DPadLeft : Buttons.DPadRight);
+        }
+
+        static void ChooseAvatarAndPlay()
+        {
+            TickUntil(() => Shows("Models/ChooseAvatar") && Managers.menus.AnyActivatedScreen);
+            Press(Buttons.A);
+            TickUntil(() => GameState.IsPlaying && Managers.countdown.IsTimerStarted);
+        }
+
+        [Fact]
+        public void PlaySoloScoresBasketsUntilTheBuzzerThenTheWinnerDunks()
+        {
+            ToMainMenu();
+            MenuChoose(1);
+            MenuChoose(0);
+            ChooseAvatarAndPlay();
+            Player player = Player.GetSinglePlayer;
+            Assert.Equal(GameState.ID.PLAYING_SOLO, GameState.Current);
+            int shots = 0, expected = 0;
+            float lastLaunch = -1;
+            while (!Managers.countdown.IsTimerFinished)
+            {
+                Tick();
+                if (player.state.Current != PlayerState.ID.CHOOSING) continue;
+                Assert.NotEqual(lastLaunch, player.ball.LaunchPos.X);
+                lastLaunch = player.ball.LaunchPos.X;
+                Aim(player);
+                Press(Buttons.A);
+                shots++;
+                while (player.state.Current == PlayerState.ID.WATCHING_SHOT || player.state.Current == PlayerState.ID.SHOOTING)
+                {
+                    int before = player.score.Total;
+                    Tick();
+                    if (player.score.Total == before) continue;
+                    expected += (int)MathHelper.Lerp(5, 50, (lastLaunch - Ball.Xlim.X) / (Ball.Xlim.Y - Ball.Xlim.X)) + (player.ball.Rebounds == 0 ? 25 : 0);
+                    Assert.True(GameState.SuccessNeon.IsActive(Time));
+                }
+                Assert.Equal(expected, player.score.Total);
+            }
+            Console.Error.WriteLine($"shots={shots} total={player.score.Total}");
+            Assert.True(shots >= 5 && player.score.Total > 0);
+
+            TickUntil(() => Managers.dunk.Enabled && Shows("Models/PressA"));
+            Press(Buttons.A);
+            TickUntil(() => Managers.dunk.IsFinished || !Managers.dunk.Enabled);
+            TickUntil(() => GameState.Current == GameState.ID.IN_MENU && Shows("Slam Dunk"));
+        }
+    }
+}
