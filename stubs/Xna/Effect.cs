@@ -15,7 +15,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public EffectParameterCollection Parameters { get; private set; }
         public EffectTechnique CurrentTechnique { get; set; }
 
-        public void Begin()
+        public virtual void Begin()
         {
         }
 
@@ -124,6 +124,14 @@ namespace Microsoft.Xna.Framework.Graphics
         public bool VertexColorEnabled { get; set; }
         public Texture2D Texture { get; set; }
         public BasicDirectionalLight DirectionalLight0 { get; private set; }
+
+        public override void Begin()
+        {
+            if (TextureEnabled && Texture != null)
+            {
+                SpriteBatch.DrawnIn3D(Texture);
+            }
+        }
     }
 
     public class BasicDirectionalLight

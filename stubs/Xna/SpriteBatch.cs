@@ -1,4 +1,4 @@
-// Stand-in for XNA 3.1's Microsoft.Xna.Framework.Graphics.SpriteBatch: draws nothing; each batch drawn to the screen becomes one line of text (its texts and texture names), printed when it changes.
+// Stand-in for XNA 3.1's Microsoft.Xna.Framework.Graphics.SpriteBatch: draws nothing; each batch drawn to the screen becomes one line of text (its texts, those drawn in a colour other than white between brackets, and the names of the textures drawn while it is open, a texture drawn in pieces counted once), printed when it changes.
 using System;
 using System.Collections.Generic;
 
@@ -13,7 +13,9 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         private static readonly object sync = new object();
         private static string lastScreen;
+        private static SpriteBatch open;
         private readonly List<string> items = new List<string>();
+        private string lastPiece;
 
         public SpriteBatch(GraphicsDevice graphicsDevice)
         {
@@ -30,10 +32,13 @@ namespace Microsoft.Xna.Framework.Graphics
         public void Begin(SpriteBlendMode blendMode, SpriteSortMode sortMode, SaveStateMode stateMode)
         {
             items.Clear();
+            lastPiece = null;
+            open = this;
         }
 
         public void End()
         {
+            open = null;
             if (GraphicsDevice.renderTarget != null)
             {
                 return;
@@ -51,22 +56,22 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public void Draw(Texture2D texture, Rectangle destinationRectangle, Color color)
         {
-            Add(texture);
+            Add(texture, false);
         }
 
         public void Draw(Texture2D texture, Rectangle destinationRectangle, Rectangle? sourceRectangle, Color color)
         {
-            Add(texture);
+            Add(texture, sourceRectangle.HasValue);
         }
 
         public void Draw(Texture2D texture, Rectangle destinationRectangle, Rectangle? sourceRectangle, Color color, float rotation, Vector2 origin, SpriteEffects effects, float layerDepth)
         {
-            Add(texture);
+            Add(texture, sourceRectangle.HasValue);
         }
 
         public void Draw(Texture2D texture, Vector2 position, Rectangle? sourceRectangle, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth)
         {
-            Add(texture);
+            Add(texture, sourceRectangle.HasValue);
         }
 
         public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color)
@@ -74,16 +79,25 @@ namespace Microsoft.Xna.Framework.Graphics
             string shown = string.Join(" ", text.Replace("\r\n", " / ").Replace("\n", " / ").Split(' ', StringSplitOptions.RemoveEmptyEntries));
             if (shown.Length > 0)
             {
-                items.Add(shown);
+                items.Add(color.R == 255 && color.G == 255 && color.B == 255 ? shown : "[" + shown + "]");
             }
         }
 
-        private void Add(Texture2D texture)
+        internal static void DrawnIn3D(Texture2D texture)
         {
-            if (!string.IsNullOrEmpty(texture.Name))
+            if (open != null)
+            {
+                open.Add(texture, false);
+            }
+        }
+
+        private void Add(Texture2D texture, bool piece)
+        {
+            if (!string.IsNullOrEmpty(texture.Name) && !(piece && lastPiece == texture.Name))
             {
                 items.Add(texture.Name);
             }
+            lastPiece = piece ? texture.Name : null;
         }
     }
 }
