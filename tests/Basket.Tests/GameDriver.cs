@@ -61,6 +61,17 @@ namespace Basket.Tests
                 && Managers.menus.AnyActivatedScreen && !ChooseAvatar.Enabled && !Managers.dunk.Enabled);
         }
 
+        // Waits for the dunk's button prompt and presses it, or another button.
+        public static void AnswerPrompt(bool right)
+        {
+            TickUntil(() => Shows("Models/buttons/"));
+            string shown = SpriteBatch.LastScreen;
+            char letter = shown[shown.IndexOf("Models/buttons/") + 15];
+            Buttons[] buttons = { Buttons.A, Buttons.B, Buttons.X, Buttons.Y };
+            int index = "ABXY".IndexOf(letter);
+            Press(buttons[right ? index : (index + 1) % 4], Managers.dunk.DunkerIndex);
+        }
+
         public static void MenuChoose(int downPresses)
         {
             for (int i = 0; i < downPresses; i++) Press(Buttons.DPadDown);

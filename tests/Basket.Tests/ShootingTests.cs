@@ -1,5 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 using static Basket.Tests.GameDriver;
@@ -66,13 +67,45 @@ namespace Basket.Tests
                 }
                 Assert.Equal(expected, player.score.Total);
             }
-            Console.Error.WriteLine($"shots={shots} total={player.score.Total}");
             Assert.True(shots >= 5 && player.score.Total > 0);
 
             TickUntil(() => Managers.dunk.Enabled && Shows("Models/PressA"));
             Press(Buttons.A);
-            TickUntil(() => Managers.dunk.IsFinished || !Managers.dunk.Enabled);
-            TickUntil(() => GameState.Current == GameState.ID.IN_MENU && Shows("Slam Dunk"));
+            AnswerPrompt(true);
+            AnswerPrompt(true);
+            TickUntil(() => Shows("Models/check/checkYes | Models/check/checkYes"));
+            ToMainMenu();
+            Assert.False(Player.GetSinglePlayer.Enabled);
+        }
+
+        [Fact]
+        public void PlayVersusCpuOpponentsShootByThemselvesAndTheBestDunks()
+        {
+            ToMainMenu();
+            MenuChoose(1);
+            MenuChoose(1);
+            TickUntil(() => Shows("How many opponents"));
+            Press(Buttons.DPadRight);
+            Press(Buttons.DPadRight);
+            Press(Buttons.DPadRight);
+            Assert.Contains("3", SpriteBatch.LastScreen.Substring(SpriteBatch.LastScreen.IndexOf("How many opponents")));
+            Press(Buttons.A);
+            ChooseAvatarAndPlay();
+            Assert.Equal(GameState.ID.PLAYING_VERSUS, GameState.Current);
+            Assert.Equal(3, Array.FindAll(Player.All, p => p.Enabled && p.Control == Player.ControlType.Cpu).Length);
+            TickUntil(() => Managers.dunk.Enabled);
+            Player[] ranked = Array.FindAll(Player.All, p => p.Enabled);
+            Array.Sort(ranked, (a, b) => Player.GetRank(a.Index).CompareTo(Player.GetRank(b.Index)));
+            for (int i = 1; i < ranked.Length; i++) Assert.True(ranked[i - 1].score.Total >= ranked[i].score.Total);
+            Assert.True(ranked[0].score.Total > 0);
+            Assert.Equal(0, Player.GetSinglePlayer.score.Total);
+            Assert.Equal((int)ranked[0].Index, Player.WinnerIndex);
+            TickUntil(() => Shows("Models/PressA"));
+            Press(Buttons.A);
+            TickUntil(() => !Managers.dunk.Enabled);
+            Assert.Equal(ranked[0].Index, Managers.dunk.DunkerIndex);
+            Assert.True(Managers.dunk.IsFinished);
+            ToMainMenu();
         }
     }
 }
