@@ -107,5 +107,41 @@ namespace Basket.Tests
             Assert.True(Managers.dunk.IsFinished);
             ToMainMenu();
         }
+
+        [Fact]
+        public void PartyPlayPadsJoinGetReadyAndPlayWithTheAddedCpu()
+        {
+            ToMainMenu();
+            MenuChoose(1);
+            MenuChoose(2);
+            TickUntil(() => Shows("Models/ChooseAvatarMulti") && Managers.menus.AnyActivatedScreen);
+            Assert.Contains("Models/PressAToJoin", SpriteBatch.LastScreen);
+            Press(Buttons.A, PlayerIndex.One);
+            Press(Buttons.A, PlayerIndex.Two);
+            Press(Buttons.A, PlayerIndex.Three);
+            Press(Buttons.A, PlayerIndex.One);
+            Press(Buttons.A, PlayerIndex.Two);
+            Assert.True(Player.ByIndex(PlayerIndex.Two).state.JoinMultiReady && Player.ByIndex(PlayerIndex.Three).state.JoinMulti);
+            Tick(180);
+            Assert.False(Shows("Add CPU players"));
+            Press(Buttons.B, PlayerIndex.Three);
+            Assert.False(Player.ByIndex(PlayerIndex.Three).state.JoinMulti);
+            TickUntil(() => Shows("Add CPU players ?") && Managers.menus.AnyActivatedScreen);
+            Press(Buttons.DPadRight);
+            Press(Buttons.A);
+            TickUntil(() => GameState.IsPlaying && Managers.countdown.IsTimerStarted);
+            Assert.Equal(GameState.ID.PLAYING_VERSUS, GameState.Current);
+            Assert.Equal(new[] { Player.ControlType.Human, Player.ControlType.Human, Player.ControlType.Cpu },
+                Array.ConvertAll(Array.FindAll(Player.All, p => p.Enabled), p => p.Control));
+            Player two = Player.ByIndex(PlayerIndex.Two);
+            TickUntil(() => two.state.Current == PlayerState.ID.CHOOSING);
+            Press(Buttons.A, PlayerIndex.Two);
+            Assert.NotEqual(PlayerState.ID.CHOOSING, two.state.Current);
+            TickUntil(() => Managers.dunk.Enabled && Shows("Models/PressA"));
+            Press(Buttons.A, PlayerIndex.Two);
+            TickUntil(() => !Managers.dunk.Enabled);
+            Assert.Equal(Player.WinnerIndex, (int)Managers.dunk.DunkerIndex);
+            ToMainMenu();
+        }
     }
 }
