@@ -72,6 +72,13 @@ namespace Basket.Tests
             Press(buttons[right ? index : (index + 1) % 4], Managers.dunk.DunkerIndex);
         }
 
+        public static void ChooseAvatarAndPlay()
+        {
+            TickUntil(() => Shows("Models/ChooseAvatar") && Managers.menus.AnyActivatedScreen);
+            Press(Buttons.A);
+            TickUntil(() => GameState.IsPlaying && Managers.countdown.IsTimerStarted);
+        }
+
         public static void MenuChoose(int downPresses)
         {
             for (int i = 0; i < downPresses; i++) Press(Buttons.DPadDown);

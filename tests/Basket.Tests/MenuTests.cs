@@ -18,9 +18,7 @@ namespace Basket.Tests
             ToMainMenu();
             MenuChoose(1);
             MenuChoose(0);
-            TickUntil(() => Shows("Models/ChooseAvatar") && Managers.menus.AnyActivatedScreen);
-            Press(Buttons.A);
-            TickUntil(() => Managers.countdown.IsTimerStarted);
+            ChooseAvatarAndPlay();
             Press(Buttons.Start);
             Assert.True(Shows("Pause | [Resume] | Main Menu"));
             double paused = Managers.countdown.RemainingSeconds(Time);

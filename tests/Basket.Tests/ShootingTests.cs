@@ -30,13 +30,6 @@ namespace Basket.Tests
             for (int i = 0; i < Math.Abs(bestLeft); i++) Press(bestLeft > 0 ? Buttons.DPadLeft : Buttons.DPadRight);
         }
 
-        static void ChooseAvatarAndPlay()
-        {
-            TickUntil(() => Shows("Models/ChooseAvatar") && Managers.menus.AnyActivatedScreen);
-            Press(Buttons.A);
-            TickUntil(() => GameState.IsPlaying && Managers.countdown.IsTimerStarted);
-        }
-
         [Fact]
         public void PlaySoloScoresBasketsUntilTheBuzzerThenTheWinnerDunks()
         {
