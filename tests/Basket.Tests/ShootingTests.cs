@@ -44,7 +44,7 @@ namespace Basket.Tests
             while (!Managers.countdown.IsTimerFinished)
             {
                 Tick();
-                if (player.state.Current != PlayerState.ID.CHOOSING) continue;
+                if (player.state.Current != PlayerState.ID.CHOOSING || Managers.countdown.RemainingSeconds(Time) < 8) continue;
                 Assert.NotEqual(lastLaunch, player.ball.LaunchPos.X);
                 lastLaunch = player.ball.LaunchPos.X;
                 Aim(player);

@@ -13,7 +13,8 @@ namespace Basket.Tests
             Assert.Contains(Screens, s => s.Contains("Models/PressA"));
             Assert.True(Managers.input.PadIndexFound);
             Assert.Equal(Microsoft.Xna.Framework.PlayerIndex.One, Managers.input.PlayerIndexSingle);
-            Assert.True(Shows("Slam Dunk") && Shows("Shooting") && Shows("Credits") && Shows("Trial Mode"));
+            TickUntil(() => Shows("Trial Mode"), 60);
+            Assert.True(Shows("Slam Dunk") && Shows("Shooting") && Shows("Credits") && Shows("Models/purchaseButton"));
         }
     }
 }
