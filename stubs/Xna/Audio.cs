@@ -52,10 +52,5 @@ namespace Microsoft.Xna.Framework.Audio
                 State = SoundState.Playing;
             }
         }
-
-        public void Stop()
-        {
-            State = SoundState.Stopped;
-        }
     }
 }

@@ -149,7 +149,6 @@ namespace Microsoft.Xna.Framework
         public TimeSpan ElapsedRealTime { get; internal set; }
         public TimeSpan TotalGameTime { get; internal set; }
         public TimeSpan ElapsedGameTime { get; internal set; }
-        public bool IsRunningSlowly { get; internal set; }
     }
 
     public class GameComponent
@@ -191,11 +190,6 @@ namespace Microsoft.Xna.Framework
     public class GameServiceContainer : IServiceProvider
     {
         private readonly Dictionary<Type, object> services = new Dictionary<Type, object>();
-
-        public void AddService(Type type, object provider)
-        {
-            services.Add(type, provider);
-        }
 
         public object GetService(Type type)
         {

@@ -44,21 +44,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         internal SignedInGamerCollection(IList<SignedInGamer> gamers) : base(gamers)
         {
         }
-
-        public SignedInGamer this[PlayerIndex index]
-        {
-            get
-            {
-                foreach (SignedInGamer gamer in this)
-                {
-                    if (gamer.PlayerIndex == index)
-                    {
-                        return gamer;
-                    }
-                }
-                return null;
-            }
-        }
     }
 
     public class GamerPrivileges

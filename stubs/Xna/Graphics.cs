@@ -4,13 +4,13 @@ using System.Collections.ObjectModel;
 
 namespace Microsoft.Xna.Framework.Graphics
 {
-    public enum MultiSampleType { None = 0, FourSamples = 4 }
+    public enum MultiSampleType { FourSamples = 4 }
     public enum SurfaceFormat { Color = 1, Rgb32 = 5 }
     public enum TextureUsage { None = 0 }
     public enum PrimitiveType { LineList = 2, TriangleStrip = 5 }
     public enum CullMode { None = 1, CullClockwiseFace = 2, CullCounterClockwiseFace = 3 }
     public enum Blend { SourceAlpha = 5, InverseSourceAlpha = 6 }
-    public enum BlendFunction { Add = 1, Subtract = 2 }
+    public enum BlendFunction { Subtract = 2 }
     public enum VertexElementUsage { Position = 0, TextureCoordinate = 5, Color = 10 }
 
     public class GraphicsDevice
@@ -45,8 +45,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public struct Viewport
     {
-        public int X { get; set; }
-        public int Y { get; set; }
         public int Width { get; set; }
         public int Height { get; set; }
         public float AspectRatio { get { return (float)Width / Height; } }
@@ -152,12 +150,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public Vector3 Position;
         public Color Color;
-
-        public VertexPositionColor(Vector3 position, Color color)
-        {
-            Position = position;
-            Color = color;
-        }
     }
 
     public struct VertexPositionTexture
@@ -190,14 +182,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public ReadOnlyCollection<ModelBone> Bones { get; private set; }
         public ReadOnlyCollection<ModelMesh> Meshes { get; private set; }
         public ModelBone Root { get; private set; }
-
-        public void CopyAbsoluteBoneTransformsTo(Matrix[] destinationBoneTransforms)
-        {
-            foreach (ModelBone bone in Bones)
-            {
-                destinationBoneTransforms[bone.Index] = bone.Parent == null ? bone.Transform : bone.Transform * destinationBoneTransforms[bone.Parent.Index];
-            }
-        }
     }
 
     public class ModelBone
@@ -244,8 +228,6 @@ namespace Microsoft.Xna.Framework.Graphics
         internal SpriteFont()
         {
         }
-
-        public int LineSpacing { get { return 32; } }
 
         public Vector2 MeasureString(string text)
         {

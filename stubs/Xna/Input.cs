@@ -25,12 +25,6 @@ namespace Microsoft.Xna.Framework.Input
         Y = 32768
     }
 
-    public enum ButtonState
-    {
-        Released = 0,
-        Pressed = 1
-    }
-
     public static class GamePad
     {
         private const int HoldTicks = 4;
@@ -99,64 +93,11 @@ namespace Microsoft.Xna.Framework.Input
             this.down = down;
         }
 
-        public bool IsConnected { get { return true; } }
-        public GamePadButtons Buttons { get { return new GamePadButtons(down); } }
-        public GamePadDPad DPad { get { return new GamePadDPad(down); } }
         public GamePadThumbSticks ThumbSticks { get { return new GamePadThumbSticks(); } }
-        public GamePadTriggers Triggers { get { return new GamePadTriggers(); } }
 
         public bool IsButtonDown(Buttons button)
         {
             return (down & button) == button;
-        }
-
-        public bool IsButtonUp(Buttons button)
-        {
-            return (down & button) != button;
-        }
-    }
-
-    public struct GamePadButtons
-    {
-        private readonly Buttons down;
-
-        internal GamePadButtons(Buttons down)
-        {
-            this.down = down;
-        }
-
-        public ButtonState A { get { return State(Buttons.A); } }
-        public ButtonState B { get { return State(Buttons.B); } }
-        public ButtonState X { get { return State(Buttons.X); } }
-        public ButtonState Y { get { return State(Buttons.Y); } }
-        public ButtonState Start { get { return State(Buttons.Start); } }
-        public ButtonState Back { get { return State(Buttons.Back); } }
-        public ButtonState LeftShoulder { get { return State(Buttons.LeftShoulder); } }
-        public ButtonState RightShoulder { get { return State(Buttons.RightShoulder); } }
-
-        private ButtonState State(Buttons button)
-        {
-            return (down & button) != 0 ? ButtonState.Pressed : ButtonState.Released;
-        }
-    }
-
-    public struct GamePadDPad
-    {
-        private readonly Buttons down;
-
-        internal GamePadDPad(Buttons down)
-        {
-            this.down = down;
-        }
-
-        public ButtonState Up { get { return State(Buttons.DPadUp); } }
-        public ButtonState Down { get { return State(Buttons.DPadDown); } }
-        public ButtonState Left { get { return State(Buttons.DPadLeft); } }
-        public ButtonState Right { get { return State(Buttons.DPadRight); } }
-
-        private ButtonState State(Buttons button)
-        {
-            return (down & button) != 0 ? ButtonState.Pressed : ButtonState.Released;
         }
     }
 
@@ -164,12 +105,6 @@ namespace Microsoft.Xna.Framework.Input
     {
         public Vector2 Left { get { return Vector2.Zero; } }
         public Vector2 Right { get { return Vector2.Zero; } }
-    }
-
-    public struct GamePadTriggers
-    {
-        public float Left { get { return 0f; } }
-        public float Right { get { return 0f; } }
     }
 
     internal static class KeyFeed

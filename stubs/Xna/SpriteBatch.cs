@@ -4,9 +4,9 @@ using System.Collections.Generic;
 
 namespace Microsoft.Xna.Framework.Graphics
 {
-    public enum SpriteBlendMode { None = 0, AlphaBlend = 1, Additive = 2 }
-    public enum SpriteSortMode { Deferred = 0, Immediate = 1, Texture = 2, BackToFront = 3, FrontToBack = 4 }
-    public enum SaveStateMode { None = 0, SaveState = 1 }
+    public enum SpriteBlendMode { AlphaBlend = 1 }
+    public enum SpriteSortMode { BackToFront = 3 }
+    public enum SaveStateMode { None = 0 }
     public enum SpriteEffects { None = 0 }
 
     public class SpriteBatch

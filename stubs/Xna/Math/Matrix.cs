@@ -48,11 +48,6 @@ namespace Microsoft.Xna.Framework
             return FromNumerics(Matrix4x4.CreateScale(x, y, z));
         }
 
-        public static Matrix CreateScale(Vector3 scales)
-        {
-            return FromNumerics(Matrix4x4.CreateScale(ToNumerics(scales)));
-        }
-
         public static Matrix CreateTranslation(float x, float y, float z)
         {
             return FromNumerics(Matrix4x4.CreateTranslation(x, y, z));

@@ -23,16 +23,6 @@ namespace Microsoft.Xna.Framework
             return (float)Math.Sqrt(X * X + Y * Y);
         }
 
-        public float LengthSquared()
-        {
-            return X * X + Y * Y;
-        }
-
-        public void Normalize()
-        {
-            this = Normalize(this);
-        }
-
         public static Vector2 Normalize(Vector2 value)
         {
             return value / value.Length();
@@ -50,11 +40,7 @@ namespace Microsoft.Xna.Framework
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.X + b.X, a.Y + b.Y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.X - b.X, a.Y - b.Y); }
-        public static Vector2 operator -(Vector2 a) { return new Vector2(-a.X, -a.Y); }
-        public static Vector2 operator *(Vector2 a, Vector2 b) { return new Vector2(a.X * b.X, a.Y * b.Y); }
         public static Vector2 operator *(Vector2 a, float s) { return new Vector2(a.X * s, a.Y * s); }
-        public static Vector2 operator *(float s, Vector2 a) { return a * s; }
-        public static Vector2 operator /(Vector2 a, Vector2 b) { return new Vector2(a.X / b.X, a.Y / b.Y); }
         public static Vector2 operator /(Vector2 a, float s) { return new Vector2(a.X / s, a.Y / s); }
         public static bool operator ==(Vector2 a, Vector2 b) { return a.X == b.X && a.Y == b.Y; }
         public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
