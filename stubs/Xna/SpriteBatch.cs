@@ -1,4 +1,4 @@
-// Stand-in for XNA 3.1's Microsoft.Xna.Framework.Graphics.SpriteBatch: draws nothing; each batch drawn to the screen becomes one line of text (its texts, those drawn in a colour other than white between brackets, and the names of the textures drawn while it is open, a texture drawn in pieces counted once), printed when it changes.
+// Stand-in for XNA 3.1's Microsoft.Xna.Framework.Graphics.SpriteBatch: draws nothing; each batch drawn to the screen becomes one line of text (its texts, those drawn in a colour other than white between brackets, and the names of the textures drawn, those drawn in 3D since the last batch first, a texture drawn in pieces counted once), printed when it changes.
 using System;
 using System.Collections.Generic;
 
@@ -14,6 +14,7 @@ namespace Microsoft.Xna.Framework.Graphics
         private static readonly object sync = new object();
         private static string lastScreen;
         private static SpriteBatch open;
+        private static readonly List<string> drawnIn3D = new List<string>();
         private readonly List<string> items = new List<string>();
         private string lastPiece;
 
@@ -32,6 +33,8 @@ namespace Microsoft.Xna.Framework.Graphics
         public void Begin(SpriteBlendMode blendMode, SpriteSortMode sortMode, SaveStateMode stateMode)
         {
             items.Clear();
+            items.AddRange(drawnIn3D);
+            drawnIn3D.Clear();
             lastPiece = null;
             open = this;
         }
@@ -88,6 +91,10 @@ namespace Microsoft.Xna.Framework.Graphics
             if (open != null)
             {
                 open.Add(texture, false);
+            }
+            else if (!string.IsNullOrEmpty(texture.Name))
+            {
+                drawnIn3D.Add(texture.Name);
             }
         }
 

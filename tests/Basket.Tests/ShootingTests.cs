@@ -60,7 +60,7 @@ namespace Basket.Tests
                 }
                 Assert.Equal(expected, player.score.Total);
             }
-            Assert.True(shots >= 5 && player.score.Total > 0);
+            Assert.True(shots >= 5 && player.score.Total > 0 && GameState.OrganEndPlayed);
 
             TickUntil(() => Managers.dunk.Enabled && Shows("Models/PressA"));
             Press(Buttons.A);
