@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using Maximinus;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -98,6 +99,18 @@ namespace Basket.Tests
             Assert.Equal(8.493f, r.newPos.Y);
             Assert.InRange(r.newPos.X, NetRing.Pt1.X, NetRing.Pt2.X);
             Assert.Equal(velocity * 0.3f, r.newVelo);
+        }
+
+        [Fact]
+        public void BallFallingStraightDownBesideTheRingKeepsItsCourse()
+        {
+            bool success = false, floor = false;
+            Vector2 velocity = new Vector2(0f, -0.2f);
+            Vector2 from = NetRing.Pt2_2D + new Vector2(R + NetRing.Circle_InteriorRadius + 0.05f, 0.1f);
+            Collision.Result r = null;
+            Assert.True(Task.Run(() => r = Check(from, velocity, out success, out floor)).Wait(TimeSpan.FromSeconds(10)), "the collision check never returned");
+            Assert.False(r.coll || success || floor);
+            Assert.Equal(new Vector3(from.X, from.Y - 0.2f, 0), r.newPos);
         }
 
         [Fact]

@@ -203,7 +203,7 @@ namespace Basket
 
             bool foundCollision = false;
 
-            while (!foundCollision && Math.Sign(currentPos.X - previousPos.X) == Math.Sign(currentPos.X - calc.X))
+            while (!foundCollision && Vector3.Dot(currentPos - calc, step) > 0)
             {
                 foundCollision = (calc - PointChecked_3).Length() < ballRadius;
                 if (!foundCollision)

@@ -372,6 +372,7 @@ namespace Basket
             {
                 float scale = MathHelper.Lerp(0.6f, 1f, MaximinusGame.PulsingRatioSmooth(0.12f));
                 Matrix m = Matrix.CreateScale(scale) * buttonTrans * Matrix.CreateTranslation(ButtonMeshPos);
+                buttonMesh2.SetCamera(BasketGame.cam.ViewMat, BasketGame.cam.ProjMatrix);
                 buttonMesh2.render(m, Color.White, CullMode.None);
             }
             if (actionResult2 != ActionResult.Unfinished)
