@@ -201,14 +201,6 @@ namespace Basket
             }
         }
 
-        public AnimID CurrentAnimID
-        {
-            get
-            {
-                return currentType;
-            }
-        }
-
         public double CurrentAnimHandPositionSeconds
         {
             get

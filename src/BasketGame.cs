@@ -322,7 +322,7 @@ namespace Basket
 
                if (player.Control == Player.ControlType.Cpu) player.UpdateCpu(gameTime);
 
-               if (player.Update(gameTime, cam.ViewMat, cam.projMat))
+               if (player.Update(gameTime, cam.ViewMatrix, cam.ProjMatrix))
                {
                   if (player.ball.ReboundsFloor == 0)
                   {
@@ -685,7 +685,7 @@ namespace Basket
                   Maximinus.Drawing3D.DrawModel((Maximinus.Drawing3D.ModelAlpha)obj,
                      drawParams.transforms * Matrix.CreateRotationY(MathHelper.Pi) * Matrix.CreateTranslation(new Vector3(80, 0, 0)),
                      drawParams.hasLighting, drawParams.isCustomColor,
-                     drawParams.customColor, cam.ViewMat, cam.projMat,
+                     drawParams.customColor, cam.ViewMatrix, cam.ProjMatrix,
                      drawParams.lightingDir, drawParams.hasCustomAmbientColor, drawParams.customAmbientColor);
                }
                else if (obj.ID == Obj.IDenum.Bench)
@@ -721,7 +721,7 @@ namespace Basket
 
             Managers.crowd.Draw(gameTime);
 
-            floor.Draw(cam.ViewMat, cam.Pos);
+            floor.Draw(cam.ViewMatrix, cam.Pos);
 
             if (GameState.IsPlaying || (ChooseAvatar.Enabled && !ChooseAvatar.Transitionning && !ChooseAvatar.ChooseOpponnents) || Managers.dunk.DrawAvatar)
             {
@@ -734,7 +734,7 @@ namespace Basket
 
             if (GameState.DrawCountDown)
             {
-               countdown.Draw(cam.ViewMat, cam.ProjMatrix);
+               countdown.Draw(cam.ViewMatrix, cam.ProjMatrix);
             }
          }
 
@@ -751,7 +751,7 @@ namespace Basket
                foreach (var player in Player.All)
                {
                   if (!player.Enabled) continue;
-                  player.score.Render(draw2D.SpriteBatch, draw2D.ScreenSize, cam.ViewMat, cam.ProjMatrix);
+                  player.score.Render(draw2D.SpriteBatch, draw2D.ScreenSize, cam.ViewMatrix, cam.ProjMatrix);
                }
             }
          }

@@ -25,19 +25,17 @@ namespace Basket {
             public Maximinus.AvatarAnimationAnyType AnimWin { get { return animWin[Maximinus.Utils.Random.Next(animWin.Count)]; } }
 
             public Anims() {
-                List<Maximinus.AvatarAnimationAnyType> t = new List<Maximinus.AvatarAnimationAnyType>();
-                t.Add(new Maximinus.AvatarAnimationAnyType(AvatarAnimationPreset.Stand0));
-                t.Add(new Maximinus.AvatarAnimationAnyType(AvatarAnimationPreset.Stand1));
-                t.Add(new Maximinus.AvatarAnimationAnyType(AvatarAnimationPreset.Stand2));
-                t.Add(new Maximinus.AvatarAnimationAnyType(AvatarAnimationPreset.Stand3));
-                t.Add(new Maximinus.AvatarAnimationAnyType(AvatarAnimationPreset.Stand4));
-                t.Add(new Maximinus.AvatarAnimationAnyType(AvatarAnimationPreset.Stand6));
-                animStand = t;
+                animStand = new List<Maximinus.AvatarAnimationAnyType>();
+                animStand.Add(new Maximinus.AvatarAnimationAnyType(AvatarAnimationPreset.Stand0));
+                animStand.Add(new Maximinus.AvatarAnimationAnyType(AvatarAnimationPreset.Stand1));
+                animStand.Add(new Maximinus.AvatarAnimationAnyType(AvatarAnimationPreset.Stand2));
+                animStand.Add(new Maximinus.AvatarAnimationAnyType(AvatarAnimationPreset.Stand3));
+                animStand.Add(new Maximinus.AvatarAnimationAnyType(AvatarAnimationPreset.Stand4));
+                animStand.Add(new Maximinus.AvatarAnimationAnyType(AvatarAnimationPreset.Stand6));
 
-                List<Maximinus.AvatarAnimationAnyType> v = new List<Maximinus.AvatarAnimationAnyType>();
-                v.Add(new Maximinus.AvatarAnimationAnyType(AvatarAnimationPreset.Celebrate));
-                v.Add(new Maximinus.AvatarAnimationAnyType(AvatarAnimationPreset.Clap));
-                animWin = v;
+                animWin = new List<Maximinus.AvatarAnimationAnyType>();
+                animWin.Add(new Maximinus.AvatarAnimationAnyType(AvatarAnimationPreset.Celebrate));
+                animWin.Add(new Maximinus.AvatarAnimationAnyType(AvatarAnimationPreset.Clap));
 
                 AnimLaugh = new Maximinus.AvatarAnimationAnyType(AvatarAnimationPreset.MaleLaugh);
             }
@@ -64,20 +62,20 @@ namespace Basket {
                 animators[animators.Count - 1].Play(anims[anims.Count - 1].AnimIdle);
 
                 //Setup renderer
-                AvatarRenderer temp = new AvatarRenderer(AvatarDescription.CreateRandom(), asSpectator: false);
+                AvatarRenderer renderer = new AvatarRenderer(AvatarDescription.CreateRandom(), asSpectator: false);
 
-                temp.LightColor = Color.White.ToVector3()*0.75f;
-                temp.LightDirection = Vector3.Normalize(new Vector3(1, -2, -2));
+                renderer.LightColor = Color.White.ToVector3()*0.75f;
+                renderer.LightDirection = Vector3.Normalize(new Vector3(1, -2, -2));
 
-                temp.Projection = BasketGame.cam.projMat;
+                renderer.Projection = BasketGame.cam.ProjMatrix;
 
-                Matrix tempMat = Matrix.CreateScale(3.85f) * Matrix.CreateRotationY(MathHelper.Pi) *
+                Matrix world = Matrix.CreateScale(3.85f) * Matrix.CreateRotationY(MathHelper.Pi) *
                                  Matrix.CreateTranslation(clientPos);
-                temp.World = tempMat;
+                renderer.World = world;
 
-                renderers.Add(temp);
+                renderers.Add(renderer);
 
-                worldMatrixes.Add(tempMat);
+                worldMatrixes.Add(world);
 
                 IsCheering.Add(false);
             }
@@ -117,7 +115,7 @@ namespace Basket {
                 animators[i].Update(gameTime.ElapsedGameTime, !IsCheering[i]);
 
 
-                renderers[i].View = BasketGame.cam.ViewMat;
+                renderers[i].View = BasketGame.cam.ViewMatrix;
 
                 if (!IsCheering[i]) {
                     if (animators[i].AlmostFinished) {
@@ -150,10 +148,10 @@ namespace Basket {
         //Events
         //Occasional cheers
         public void Cheers() {
-            int temp = Maximinus.Utils.Random.Next(number);
+            int cheering = Maximinus.Utils.Random.Next(number);
 
-            animators[temp].Play(anims[temp].AnimWin);
-            IsCheering[temp] = true;
+            animators[cheering].Play(anims[cheering].AnimWin);
+            IsCheering[cheering] = true;
         }
 
         //Mocking: laughs

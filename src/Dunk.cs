@@ -5,9 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Maximinus;
-using Utils = Maximinus.Utils;
 using Microsoft.Xna.Framework.GamerServices;
-using GameUtils = Maximinus.Utils;
 namespace Basket
 {
     public class Dunk
@@ -203,9 +201,9 @@ namespace Basket
             texButtons.Add(texButtonX);
             texButtons.Add(texButtonY);
             buttonMesh1 = new TexturedMesh(draw2D, ref texButtonA);
-            buttonMesh1.SetCamera(BasketGame.cam.ViewMat, BasketGame.cam.ProjMatrix);
+            buttonMesh1.SetCamera(BasketGame.cam.ViewMatrix, BasketGame.cam.ProjMatrix);
             buttonMesh2 = new TexturedMesh(draw2D, ref texButtonA);
-            buttonMesh2.SetCamera(BasketGame.cam.ViewMat, BasketGame.cam.ProjMatrix);
+            buttonMesh2.SetCamera(BasketGame.cam.ViewMatrix, BasketGame.cam.ProjMatrix);
             this.texCheckYes = texCheckYes;
             this.texCheckNo = texCheckNo;
             texStartOrigin = new Vector2((float)(texStart.Width / 2), (float)(texStart.Height / 2));
@@ -263,7 +261,7 @@ namespace Basket
                 stopWaiting = true;
                 ratioSplash = 1;
                 dunker.state.AvatarPos = SetPositions(gameTime);
-                dunker.Update(gameTime, BasketGame.cam.ViewMat, BasketGame.cam.projMat);
+                dunker.Update(gameTime, BasketGame.cam.ViewMatrix, BasketGame.cam.ProjMatrix);
                 state = State.Running;
                 Player.UpdateRanks();
                 Managers.menus.GetReady(Player.WinnerIndex, currentShot);
@@ -355,7 +353,7 @@ namespace Basket
             {
                 float scale = MathHelper.Lerp(0.6f, 1f, MaximinusGame.PulsingRatioSmooth(0.12f));
                 Matrix m = Matrix.CreateScale(scale) * buttonTrans * Matrix.CreateTranslation(ButtonMeshPos);
-                buttonMesh1.SetCamera(BasketGame.cam.ViewMat, BasketGame.cam.ProjMatrix);
+                buttonMesh1.SetCamera(BasketGame.cam.ViewMatrix, BasketGame.cam.ProjMatrix);
                 buttonMesh1.render(m, Color.White, CullMode.None);
             }
             if (actionResult1 != ActionResult.Unfinished)
@@ -372,7 +370,7 @@ namespace Basket
             {
                 float scale = MathHelper.Lerp(0.6f, 1f, MaximinusGame.PulsingRatioSmooth(0.12f));
                 Matrix m = Matrix.CreateScale(scale) * buttonTrans * Matrix.CreateTranslation(ButtonMeshPos);
-                buttonMesh2.SetCamera(BasketGame.cam.ViewMat, BasketGame.cam.ProjMatrix);
+                buttonMesh2.SetCamera(BasketGame.cam.ViewMatrix, BasketGame.cam.ProjMatrix);
                 buttonMesh2.render(m, Color.White, CullMode.None);
             }
             if (actionResult2 != ActionResult.Unfinished)
@@ -623,7 +621,7 @@ namespace Basket
 
                 case State.Landing:
                     UpdateNetRotation(gameTime);
-                    if (dunker.avatar.CurrentAnimID == AvatarBasket.AnimID.DunkLand1
+                    if (dunker.avatar.CurrentType == AvatarBasket.AnimID.DunkLand1
                         && AnimPos <= landingDropRingTime
                         && (AnimPos <= landingDropRingTime * 0.4f || actionResult2 != ActionResult.Failure))
                     {
@@ -651,7 +649,7 @@ namespace Basket
                         }
                         else
                         {
-                            if (dunker.avatar.CurrentAnimID != AvatarBasket.AnimID.DunkLand2)
+                            if (dunker.avatar.CurrentType != AvatarBasket.AnimID.DunkLand2)
                             {
                                 dunker.avatar.GotoAnimState(AvatarBasket.AnimID.DunkLand2, 250);
                             }
@@ -661,7 +659,7 @@ namespace Basket
                                 avatarVelo.Y *= -1;
                                 avatarVelo *= 0.725f;
                             }
-                            if (dunker.avatar.CurrentAnimID == AvatarBasket.AnimID.DunkLand2
+                            if (dunker.avatar.CurrentType == AvatarBasket.AnimID.DunkLand2
                                     && dunker.avatar.CurentAnimFinished)
                             {
                                 state = State.Finished;
@@ -790,7 +788,7 @@ namespace Basket
                             travelCam_StartPoint2 = BasketGame.cam.LookAt;
                             travelCamTimer2 = new Timer(gameTime, 2);
                         }
-                        return GameUtils.LerpVector3(travelCam_StartPoint2, defaultLookAt, (float)travelCamTimer2.ElapsedRatio(gameTime));
+                        return Utils.LerpVector3(travelCam_StartPoint2, defaultLookAt, (float)travelCamTimer2.ElapsedRatio(gameTime));
                     }
                 }
             }

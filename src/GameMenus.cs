@@ -211,18 +211,18 @@ namespace Basket
 
 			Screen.border = (int)draw2D.ScreenSize.X / 40;
 			
-			MenuScreen chooseTypeGameSingle = new MenuScreen((int)ScreenID.Shooting, "", draw2D, AlignX.Middle, defaultDeco);
-			chooseTypeGameSingle.AddEntry("Play Solo", (int)ActionIDChooseSingleMulti.Solo);
-			chooseTypeGameSingle.AddEntry("Play VS CPU", (int)ActionIDChooseSingleMulti.CPU);
-			chooseTypeGameSingle.AddEntry("Party Play", (int)ActionIDChooseSingleMulti.PartyPlay);
-			AddScreen(chooseTypeGameSingle);
+			MenuScreen shooting = new MenuScreen((int)ScreenID.Shooting, "", draw2D, AlignX.Middle, defaultDeco);
+			shooting.AddEntry("Play Solo", (int)ActionIDChooseSingleMulti.Solo);
+			shooting.AddEntry("Play VS CPU", (int)ActionIDChooseSingleMulti.CPU);
+			shooting.AddEntry("Party Play", (int)ActionIDChooseSingleMulti.PartyPlay);
+			AddScreen(shooting);
 
 			Screen.border = (int)draw2D.ScreenSize.X / 40;
 			
-			MenuScreen chooseTypeGameMulti = new MenuScreen((int)ScreenID.SlamDunk, "", draw2D, AlignX.Middle, defaultDeco);
-			chooseTypeGameMulti.AddEntry("Play Solo", (int)ActionIDChooseSingleMulti.Solo);
-			chooseTypeGameMulti.AddEntry("Party Play", (int)ActionIDChooseSingleMulti.PartyPlay);
-			AddScreen(chooseTypeGameMulti);
+			MenuScreen slamDunk = new MenuScreen((int)ScreenID.SlamDunk, "", draw2D, AlignX.Middle, defaultDeco);
+			slamDunk.AddEntry("Play Solo", (int)ActionIDChooseSingleMulti.Solo);
+			slamDunk.AddEntry("Party Play", (int)ActionIDChooseSingleMulti.PartyPlay);
+			AddScreen(slamDunk);
 
 			getReady = new MenuScreen((int)ScreenID.GetReady, "", draw2D, AlignX.Left, defaultDeco);
 			AddScreen(getReady);

@@ -9,8 +9,6 @@ namespace Basket
         private Vector3 lookAt;
         private Matrix viewMatrix;
         private Matrix projMatrix;
-        public Matrix ViewMat { get { return viewMatrix; } }
-        public Matrix projMat { get { return projMatrix; } }
 
         public Vector3 Pos
         {
