@@ -362,8 +362,8 @@ namespace Basket
 
             avatarRenderer.World = baseMat
                 * tmpMat
-                * Matrix.CreateRotationX((float)rotations.X)
-                * Matrix.CreateRotationY((float)rotations.Y)
+                * Matrix.CreateRotationX(rotations.X)
+                * Matrix.CreateRotationY(rotations.Y)
                 * Matrix.CreateTranslation(pos)
                 ;
 
@@ -384,7 +384,7 @@ namespace Basket
                 matrixBallTransformsFinger = bonesWorldSpace[(int)LeftFingerBone];
                 matrixBallTransformsHand = bonesWorldSpace[(int)LeftHandBone];
 
-                if (((int)currentType == (int)AnimID.Idle_Dribble)
+                if ((currentType == AnimID.Idle_Dribble)
                     && CurrentAnimFirstFrame)
                 {
                     if (CurrentAnimLoopCount >= 2)

@@ -18,7 +18,7 @@ namespace Basket
 
 		#region Pre-Defined variables
 		public const  float	Radius 						= 0.469507f;	
-		private const float	gravity 					= 0.01666f * 1.0f;
+		private const float	gravity 					= 0.01666f;
 		private const int 	randmax 					= 1000;
 		private const int 	NbFramesKillAvatar 			= 0;
 		private const int 	NbFramesKillEnd 			= 0;
@@ -187,7 +187,7 @@ namespace Basket
 			
 			if (matrixAvatarHand != Matrix.Identity) 
 			{
-				Drawing3D.DrawModel((Drawing3D.ModelAlpha)model, 
+				Drawing3D.DrawModel(model, 
 									objectMatrix, 
 									true, true, 
 									color, 
@@ -246,32 +246,17 @@ namespace Basket
 			Vector2	P3 		= new Vector2(ghostPos.X, 	ghostPos.Y);
 			
 			// computing velocity vector from the traj
-			Vector2 offset 		= P0 - P3; 
 			traj.ComputeVertex(P0, P3, out velocity); 
 			
 			
 			// New traj
 			
-			Vector3  dirVector  = ghostPos - launchPos;
-			
-			Vector3  P3Const 	= new Vector3(	ghostPos.X + 4 * (launchPos.X - ghostPos.X), 
-												launchPos.Y + ParabolFunction(4) * (ghostPos.Y - launchPos.Y), 
-                                                0.0f); 
 			List<Vector3>	trajPoints = traj.Vertex.ToList();
 			Vector3 	V21		= trajPoints[trajPoints.Count - 2];
 			V21.X						= V21.X + 2 * (ghostPos.X - V21.X);
 			
-			Vector3 	V22		= trajPoints[trajPoints.Count - 3];
-			V22.X						= V22.X + 2 * (ghostPos.X - V22.X);
-			
 			trajPoints.Add(V21);
 			trajSpline.UpdateBasePoints(trajPoints);
-		}
-		
-		private static float ParabolFunction(float x)
-		{
-			float y = -1 * (x*x) + 1; // PArabole -x2 +1
-			return y;
 		}
 
 		public Vector3 TransformedPointInHand { get { return Vector3.Transform(Vector3.Zero, matrixAvatarHand); } }
@@ -388,7 +373,7 @@ namespace Basket
 				}
 				else if (animId == AnimID.Shooting_Jabar)
 				{
-					posOffset.Y = - 0;
+					posOffset.Y = 0;
 				}
 				else
 				{
@@ -464,8 +449,6 @@ namespace Basket
 					AnyCollision = true;
 				}
 				
-				
-				bool ballIsBeyondGhostPoint = false;
 				
 				if(result.coll)
 				{
@@ -580,8 +563,7 @@ namespace Basket
 					nbFrames = Math.Abs((ghostPos.X - firstPos.X) / testVelo.X);
 					offsetToGhost = ComputeOffsetToGhostPosHeight(nbFrames, testVelo, firstPos, ghostPos);
 				}
-				float len = testVelo.Length();
-				return len;
+				return testVelo.Length();
 			}
 
 			private float ComputeOffsetToGhostPosHeight(float nbFrames, Vector2 launchVelo, Vector2 firstPos, Vector2 ghostPos)
@@ -592,8 +574,7 @@ namespace Basket
 					TestPos.X += launchVelo.X;
 					TestPos.Y += launchVelo.Y - gravity * i;
 				}
-				float yOffset = TestPos.Y - ghostPos.Y;
-				return yOffset;
+				return TestPos.Y - ghostPos.Y;
 			}
 
 		}

@@ -185,7 +185,7 @@ namespace Basket
          Obj objCourtCircle = new Obj(Obj.IDenum.CourtCicle, Content.Load<Model>(ContentDirModels + "courtCircle"));
          Obj objBench = new Obj(Obj.IDenum.Bench, Content.Load<Model>(ContentDirModels + "bench"));
 
-         (objPlank as Maximinus.Drawing3D.ModelAlpha).Alpha = NetPlankAlpha;
+         objPlank.Alpha = NetPlankAlpha;
 
          objRing.CustomTransform = Matrix.CreateScale(1.75f) * Matrix.CreateTranslation(0.333f, 8.826f, 0);
          objRingFixation.CustomTransform = Matrix.CreateTranslation(0.333f, 8.826f, 0);
@@ -635,8 +635,8 @@ namespace Basket
                   {
                      Color color = thereIsActiveNeon ? GameState.SuccessNeon.Color : Color.Red;
 
-                     Maximinus.Drawing3D.DrawModel((Maximinus.Drawing3D.ModelAlpha)obj,
-                        drawParams.transforms * Matrix.CreateScale(1.0f), drawParams.hasLighting, drawParams.isCustomColor,
+                     Maximinus.Drawing3D.DrawModel(obj,
+                        drawParams.transforms, drawParams.hasLighting, drawParams.isCustomColor,
                         color, cam.ViewMatrix, cam.ProjMatrix, drawParams.lightingDir,
                         drawParams.hasCustomAmbientColor, color);
                   }
@@ -682,7 +682,7 @@ namespace Basket
                   }
 
 
-                  Maximinus.Drawing3D.DrawModel((Maximinus.Drawing3D.ModelAlpha)obj,
+                  Maximinus.Drawing3D.DrawModel(obj,
                      drawParams.transforms * Matrix.CreateRotationY(MathHelper.Pi) * Matrix.CreateTranslation(new Vector3(80, 0, 0)),
                      drawParams.hasLighting, drawParams.isCustomColor,
                      drawParams.customColor, cam.ViewMatrix, cam.ProjMatrix,
@@ -692,7 +692,7 @@ namespace Basket
                {
                   drawParams.isCustomColor = true;
 
-                  Maximinus.Drawing3D.DrawModel((Maximinus.Drawing3D.ModelAlpha)obj,
+                  Maximinus.Drawing3D.DrawModel(obj,
                      drawParams.transforms * Matrix.CreateTranslation(Vector3.UnitX * 21) * Crowd.XCorrectionMat,
                      drawParams.hasLighting, drawParams.isCustomColor,
                      drawParams.customColor, cam.ViewMatrix, cam.ProjMatrix,
@@ -703,7 +703,7 @@ namespace Basket
                //DunkContest
                if (AttachedToNet(obj.ID) && GameState.InvertNet && !drawParams.skipStandardDraw)
                {
-                  Maximinus.Drawing3D.DrawModel((Maximinus.Drawing3D.ModelAlpha)obj,
+                  Maximinus.Drawing3D.DrawModel(obj,
                      drawParams.transforms * Matrix.CreateRotationY(MathHelper.Pi) * Matrix.CreateTranslation(new Vector3(80, 0, 0)),
                      drawParams.hasLighting, drawParams.isCustomColor,
                      drawParams.customColor, cam.ViewMatrix, cam.ProjMatrix,
@@ -712,7 +712,7 @@ namespace Basket
                }
 
                if (!drawParams.skipStandardDraw)
-                  Maximinus.Drawing3D.DrawModel((Maximinus.Drawing3D.ModelAlpha)obj, drawParams.transforms, drawParams.hasLighting, drawParams.isCustomColor,
+                  Maximinus.Drawing3D.DrawModel(obj, drawParams.transforms, drawParams.hasLighting, drawParams.isCustomColor,
                   drawParams.customColor, cam.ViewMatrix, cam.ProjMatrix, drawParams.lightingDir,
                   drawParams.hasCustomAmbientColor, drawParams.customAmbientColor);
             }

@@ -100,7 +100,6 @@ namespace Basket
             }
             else
             {
-                res_NetRing_Pt1 = new Result(currentPos, velocity);
                 CheckCollision_Ball_versus_Point(previousPos, currentPos, velocity, Dimensions.NetRing.Pt1, Radius + Collision.Dimensions.NetRing.Circle_InteriorRadius, out res_NetRing_Pt1);
                 if (!res_NetRing_Pt1.coll)
                 {
@@ -125,7 +124,6 @@ namespace Basket
 
                 }
 
-                res_BoardDown = new Result(currentPos, velocity);
                 CheckCollision_Ball_versus_Point(previousPos, currentPos, velocity, Dimensions.Plank.PtMax, Radius, out res_BoardDown);
                 if (!res_BoardDown.coll)
                 {
@@ -191,7 +189,6 @@ namespace Basket
             out Result res)
         {
 
-            Vector2 PointChecked = new Vector2(PointChecked_3.X, PointChecked_3.Y);
             res = new Result(currentPos, velocity);
             if ((previousPos - PointChecked_3).Length() > velocity.Length() + ballRadius)
             {

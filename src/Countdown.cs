@@ -9,7 +9,7 @@ namespace Basket
         private const float offsetCenter_X = 1.2f;
 
         private static readonly Vector3 digitPos = BasketGame.CountDownPos + new Vector3(0, -0.1f, 0.05f);
-        private static readonly Color countdownColor = new Color(Color.Red.ToVector3() * 1.0f);
+        private static readonly Color countdownColor = new Color(Color.Red.ToVector3());
         private static readonly Matrix countdownTexMat1 = Matrix.CreateRotationX(MathHelper.Pi) * Matrix.CreateScale(countdownScale) * Matrix.CreateTranslation(-offsetCenter_X, 0, 0) * Matrix.CreateTranslation(digitPos);
         private static readonly Matrix countdownTexMat2 = Matrix.CreateRotationX(MathHelper.Pi) * Matrix.CreateScale(countdownScale) * Matrix.CreateTranslation(offsetCenter_X, 0, 0) * Matrix.CreateTranslation(digitPos);
         private static readonly Matrix countdownTexDot = Matrix.CreateRotationX(MathHelper.Pi) * Matrix.CreateScale(countdownScale) * Matrix.CreateScale(2f, 1, 1) * Matrix.CreateTranslation(digitPos);

@@ -95,8 +95,8 @@ namespace Basket
         {
             get { return (netRotation != 0f) ; }
         }
-        readonly Vector3 travelCam_Pull1 = new Vector3(-2f, 0f, 0f) * 1f;
-        readonly Vector3 travelCam_Pull2 = new Vector3(-2f, 0f, 0f) * 1f;
+        readonly Vector3 travelCam_Pull1 = new Vector3(-2f, 0f, 0f);
+        readonly Vector3 travelCam_Pull2 = new Vector3(-2f, 0f, 0f);
         Vector3 translationAvatarToBallEndAnim = Vector3.Zero;
 
         Vector3 WaitCamLookAt = Vector3.Zero;
@@ -206,7 +206,7 @@ namespace Basket
             buttonMesh2.SetCamera(BasketGame.cam.ViewMatrix, BasketGame.cam.ProjMatrix);
             this.texCheckYes = texCheckYes;
             this.texCheckNo = texCheckNo;
-            texStartOrigin = new Vector2((float)(texStart.Width / 2), (float)(texStart.Height / 2));
+            texStartOrigin = new Vector2(texStart.Width / 2, texStart.Height / 2);
             startTimeAfterWait = -1;
             enabled = false;
             netRotation = 0f;
@@ -390,7 +390,7 @@ namespace Basket
                 {
                     Rectangle r = Rectangle.Empty;
                     r.Width = (int)MathHelper.SmoothStep(draw2D.ScreenSize.X * 0.25f, draw2D.ScreenSize.X * 1f, ratioSplash);
-                    r.Height = r.Width * (int)texStart.Height / (int)texStart.Width;
+                    r.Height = r.Width * texStart.Height / texStart.Width;
                     r.X = (int)(draw2D.ScreenSize.X / 2);
                     r.Y = (int)(draw2D.ScreenSize.Y / 2);
                     float angle = MathHelper.SmoothStep(0, MathHelper.TwoPi * 3, Maximinus.Utils.clampRatio(ratioSplash * 2 / 2 + 0.5f));

@@ -247,9 +247,7 @@ namespace Basket
 
 		private Microsoft.Xna.Framework.Input.GamePadState padGetState(PlayerIndex playerIndex, bool checkForDisco = false)
 		{
-			var CurrentPadState = Maximinus.Utils.Input.padGetState(playerIndex);
-			
-			return CurrentPadState;
+			return Maximinus.Utils.Input.padGetState(playerIndex);
 		}
 
 		private void Handle_Steering_Multiplayer(PlayerIndex pIndex)

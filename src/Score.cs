@@ -118,10 +118,10 @@ namespace Basket
             dev = draw2D.Device;
 
             sizeTotalX = (int)(dev.Viewport.Width / 6.399f);
-            sizeTotalY = (int)(sizeTotalX / ((float)texBGTotal.Width / (float)texBGTotal.Height));
-            offsetTotalY = (int)(((float)sizeTotalY) * 0.1f);
-            sizeAvatar = (int)(((sizeTotalY) * ((0.73f / 0.8f) * 1.0f)));
-            sizeDigitTotal = (int)(((float)sizeTotalY) * 0.75f);
+            sizeTotalY = (int)(sizeTotalX / ((float)texBGTotal.Width / texBGTotal.Height));
+            offsetTotalY = (int)(sizeTotalY * 0.1f);
+            sizeAvatar = (int)(sizeTotalY * (0.73f / 0.8f));
+            sizeDigitTotal = (int)(sizeTotalY * 0.75f);
 
             renderAvatar = RenderToTexture.CreateRenderTarget(dev, 1, SurfaceFormat.Rgb32, sizeAvatar, sizeAvatar);
 
@@ -129,8 +129,8 @@ namespace Basket
             displayTotal.Update(total);
 
             sizeCurrentX = (int)((157.0f / 1920.0f) * dev.Viewport.Width) + 1;
-            sizeCurrentY = (int)(((float)sizeCurrentX) / ((float)texBGCurrent.Width / (float)texBGCurrent.Height));
-            sizeDigitCurrent = (int)(((float)sizeCurrentY) * 0.75f);
+            sizeCurrentY = (int)(sizeCurrentX / ((float)texBGCurrent.Width / texBGCurrent.Height));
+            sizeDigitCurrent = (int)(sizeCurrentY * 0.75f);
 
             displayCurrent = new DigitTexture(Color.Red, nbDigitsCurrent, sizeDigitTotal, false);
             displayCurrent.Update(0);
@@ -195,7 +195,7 @@ namespace Basket
         private void UpdatePosBonus()
         {
             rectBonus.X = (int)(posCurrent.X) - rectBonus.Width / 2;
-            rectBonus.Y = (int)(posCurrent.Y + (sizeCurrentY) * 0.6f + rectBonus.Height * (0.0f));
+            rectBonus.Y = (int)(posCurrent.Y + sizeCurrentY * 0.6f);
 
         }
 
@@ -381,7 +381,7 @@ namespace Basket
                 itemRectOrigin.X = displayTotal.Textures[i].Width / 2;
                 itemRectOrigin.Y = displayTotal.Textures[i].Height / 2;
 
-                float ratioDim = (float)itemRect.Width / (float)displayTotal.Textures[i].Width;
+                float ratioDim = (float)itemRect.Width / displayTotal.Textures[i].Width;
                 if (!dunkMode || i >= 1)
                 {
                     spriteBatch.Draw(
@@ -396,7 +396,7 @@ namespace Basket
                         depthScoreBox);
                 }
 
-                itemRect.X = itemRect.X + (int)(sizeDigitTotal);
+                itemRect.X = itemRect.X + sizeDigitTotal;
             }
 
             if (showCurrent)
@@ -417,12 +417,12 @@ namespace Basket
                 itemRect.Height = sizeDigitCurrent;
 
                 spriteBatch.Draw(DigitTexture.texPlus, itemRect, null, colorCurrent, 0, Vector2.Zero, SpriteEffects.None, depthCurrent);
-                itemRect.X = itemRect.X + (int)(sizeDigitCurrent);
+                itemRect.X = itemRect.X + sizeDigitCurrent;
 
                 for (int i = 0; i < nbDigitsCurrent; i++)
                 {
                     spriteBatch.Draw(displayCurrent.Textures[i], itemRect, null, colorCurrent, 0, Vector2.Zero, SpriteEffects.None, depthCurrent);
-                    itemRect.X = itemRect.X + (int)(sizeDigitCurrent);
+                    itemRect.X = itemRect.X + sizeDigitCurrent;
                 }
 
                 if (showBonus)
