@@ -145,7 +145,7 @@ namespace Basket
             }
         }
 
-        static PerPlayer[] playerSounds = new PerPlayer[4];
+        static PerPlayer[] playerSounds = new PerPlayer[Player.MaxPlayers];
         static SoundEffectInstance song;
 
         public static void LoadContent(ContentManager content)

@@ -59,7 +59,7 @@ namespace Basket
         private const AvatarAnimationPreset LoseAlt2Preset = (AvatarAnimationPreset)25;
 
         private const AvatarBone LeftArmRootBone = (AvatarBone)20;
-        private const AvatarBone LeftHandBone = (AvatarBone)41;
+        public const AvatarBone LeftHandBone = (AvatarBone)41;
         private const AvatarBone LeftFingerBone = (AvatarBone)61;
 
         private static readonly Matrix RotationZPre = Matrix.CreateTranslation(Vector3.UnitY * 3.5f * (-RotationOffset));
@@ -343,7 +343,7 @@ namespace Basket
         {
             avatarRenderer = new AvatarRenderer(avatarDescription);
             leftArmBones = Maximinus.AvatarAnimationAnyType.FindInfluencedBones(LeftArmRootBone, avatarRenderer.ParentBones);
-            avatarRenderer.LightColor = Color.White.ToVector3() * RotationOffset;
+            avatarRenderer.LightColor = Color.White.ToVector3() * 0.75f;
             avatarRenderer.LightDirection = Vector3.Normalize(new Vector3(1, -2, -2));
         }
 

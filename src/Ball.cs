@@ -28,7 +28,7 @@ namespace Basket
 		
 		private const float Ylim = 3.5f;
 		
-		private static readonly Matrix TransformScaleMatrix = Matrix.CreateScale(1 / 3.5f);
+		private static readonly Matrix TransformScaleMatrix = Matrix.CreateScale(1 / BasketGame.AvatarScaleForBall);
 
 		#endregion
 		
@@ -146,7 +146,7 @@ namespace Basket
 			HandleInput(Vector2.Zero);
 			
 			launchPos 		= pos;
-			LaunchPosForAvatar = new Vector3(LaunchPos.X + 1.33f, 0, 0);
+			LaunchPosForAvatar = new Vector3(LaunchPos.X + BasketGame.AvatarBall_OffsetX, 0, 0);
 			
 			rotations 	= Vector3.Zero;
 		}
@@ -274,7 +274,7 @@ namespace Basket
 			if (hasShotOccured)
 			{
 				// check if big collision with avatar
-				if(alive && gameTime.TotalGameTime.TotalSeconds > TimeOfLaunchSeconds + 0.33)
+				if(alive && gameTime.TotalGameTime.TotalSeconds > TimeOfLaunchSeconds + BasketGame.WaitTimeAfterLaunchForKillBallCollisionAvatar)
 				{
 					foreach(Player player in Player.All)
 					{
@@ -292,7 +292,7 @@ namespace Basket
 			    
 				// check if beyond X rebounds, or outside the floor
 				if((!(Managers.dunk.Enabled && Managers.dunk.StopWaiting)) && 
-				                        (reboundsFloor >= 2 || pos.X < -6 || pos.X > (Xlim.Y + 5)))
+				                        (reboundsFloor >= ReboundsFloorMax || pos.X < -6 || pos.X > (Xlim.Y + 5)))
 				{
 					killBecauseEnd = true;
 				}

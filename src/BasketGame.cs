@@ -11,6 +11,7 @@ namespace Basket
    using Microsoft.Xna.Framework.Input;
    using Maximinus;
    using Maximinus.Threading;
+   using static Collision.Dimensions;
 
    public class BasketGame : MaximinusGame
    {
@@ -187,10 +188,10 @@ namespace Basket
 
          objPlank.Alpha = NetPlankAlpha;
 
-         objRing.CustomTransform = Matrix.CreateScale(1.75f) * Matrix.CreateTranslation(0.333f, 8.826f, 0);
-         objRingFixation.CustomTransform = Matrix.CreateTranslation(0.333f, 8.826f, 0);
-         objRingFixationBar.CustomTransform = Matrix.CreateScale(1.75f, 1f, 1.75f) * Matrix.CreateTranslation(0.333f, 8.826f, 0);
-         objFilet.CustomTransform = Matrix.CreateScale(1.75f, 1.75f, 1.75f) * Matrix.CreateTranslation(0.333f, 8.826f, 0);
+         objRing.CustomTransform = Matrix.CreateScale(NetRing.Scale) * Matrix.CreateTranslation(NetRing.Pt1);
+         objRingFixation.CustomTransform = Matrix.CreateTranslation(NetRing.Pt1);
+         objRingFixationBar.CustomTransform = Matrix.CreateScale(NetRing.Scale, 1f, NetRing.Scale) * Matrix.CreateTranslation(NetRing.Pt1);
+         objFilet.CustomTransform = Matrix.CreateScale(NetRing.Scale) * Matrix.CreateTranslation(NetRing.Pt1);
 
          objects.Add(objPillar);
          objects.Add(objPlank);
@@ -459,7 +460,7 @@ namespace Basket
 
                   case ChooseAvatar.TypeValue.Multiplayer:
                      {
-                        for (var i = 0; i < 4; i++)
+                        for (var i = 0; i < Player.MaxPlayers; i++)
                         {
                            Player player = Player.All[i];
                            if (!player.Enabled && player.state.JoinMulti)

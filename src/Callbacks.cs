@@ -96,14 +96,14 @@ namespace Basket
 
         public void GotoMainMenu()
         {
-            Managers.menus.WantedScreenId = 0;
+            Managers.menus.WantedScreenId = (int)GameMenus.ScreenID.Main;
             Managers.menus.Enable();
             GameState.Current = GameState.ID.IN_MENU;
         }
 
         public void SetPause(GameTime gameTime)
         {
-            Managers.menus.WantedScreenId = 5;
+            Managers.menus.WantedScreenId = (int)GameMenus.ScreenID.Pause;
             Managers.menus.Enable();
             stateBeforePause = GameState.Current;
             GameState.Current = GameState.ID.IN_MENU;

@@ -81,7 +81,7 @@ namespace Basket {
             }
             
             for (int i = 0; i < number; i++) {
-                worldMatrixesAlt.Add(worldMatrixes[(i + 2) % 4] *
+                worldMatrixesAlt.Add(worldMatrixes[(i + 2) % number] *
                     Matrix.CreateTranslation(Vector3.UnitX * doubleOffset) *
                     (i == 1 ? Matrix.CreateTranslation(Vector3.UnitX * -8) : Matrix.Identity));
             }

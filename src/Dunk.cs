@@ -40,11 +40,11 @@ namespace Basket
                 }
             }
 
-            static Result[] results = new Result[4];
+            static Result[] results = new Result[Player.MaxPlayers];
 
             public static void Reset()
             {
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < Player.MaxPlayers; i++)
                     results[i] = new Result(i) ;
             }
 
@@ -154,7 +154,7 @@ namespace Basket
         TexturedMesh buttonMesh1;
         TexturedMesh buttonMesh2;
         bool skipWaitAndSplash;
-        static readonly Vector3 NetRotationPoint = new Vector3(-20f, 8.826f, 0f);
+        static readonly Vector3 NetRotationPoint = new Vector3(-20f, Collision.Dimensions.NetRing.CircleHeight, 0f);
         static readonly Matrix NetRotationTrans1 = Matrix.CreateTranslation(NetRotationPoint * -1f);
         static readonly Matrix NetRotationTrans2 = Matrix.CreateTranslation(NetRotationPoint);
         static readonly float NetRotationMaxAngle = MathHelper.ToRadians(-10f);
@@ -498,7 +498,7 @@ namespace Basket
                         {
                             chosenDunkAnim = ChooseDunkID;
                             dunker.avatar.GotoAnimState(chosenDunkAnim);
-                            translationAvatarToBallEndAnim = dunker.avatar.TranslationEndAnim(chosenDunkAnim, (AvatarBone)41);
+                            translationAvatarToBallEndAnim = dunker.avatar.TranslationEndAnim(chosenDunkAnim, AvatarBasket.LeftHandBone);
                             jumpStart = pos - Vector3.UnitY * 50;
                             jumpPullPoint1 = pos;
                             jumpPullPoint2 = (Collision.Dimensions.NetRing.PtCenter_3D - translationAvatarToBallEndAnim);
@@ -651,7 +651,7 @@ namespace Basket
                         {
                             if (dunker.avatar.CurrentType != AvatarBasket.AnimID.DunkLand2)
                             {
-                                dunker.avatar.GotoAnimState(AvatarBasket.AnimID.DunkLand2, 250);
+                                dunker.avatar.GotoAnimState(AvatarBasket.AnimID.DunkLand2, AvatarBasket.BlendTimeMillisec);
                             }
                             if (pos.Y <= 0f)
                             {

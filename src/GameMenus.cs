@@ -91,14 +91,14 @@ namespace Basket
 		int loadingDots = 0;
 
 		
-		Screen[] screensPressAToJoin = new Screen[4];
-		Screen[] screensReady = new Screen[4];
+		Screen[] screensPressAToJoin = new Screen[Player.MaxPlayers];
+		Screen[] screensReady = new Screen[Player.MaxPlayers];
 		RoundedRectangle exitButtonOverlay;
 
 		RoundedRectangle purchaseOverlay;
 
 
-		MenuScreen[] screensEnd = new MenuScreen[4];
+		MenuScreen[] screensEnd = new MenuScreen[Player.MaxPlayers];
 
 		Screen gameName;
 		RoundedRectangle gameNameOverlay;
@@ -107,7 +107,7 @@ namespace Basket
 		MenuScreen getReady;
 		MenuScreen screenChooseOpponents;
 		
-		RoundedRectangle[] additionalOverlays = new RoundedRectangle[4];
+		RoundedRectangle[] additionalOverlays = new RoundedRectangle[Player.MaxPlayers];
 		
 		Maximinus.Timer timerStartMulti = null;
 
@@ -120,14 +120,14 @@ namespace Basket
 			
 			creditsDestRect = new Rectangle((int)(draw2D.ScreenSize.X * 0.6f), (int)(draw2D.ScreenSize.Y * 0.30000004f), (int)(draw2D.ScreenSize.X * 0.2f), (int)(draw2D.ScreenSize.X * 0.2f));
 
-			this.wantedScreenId = 0;
+			this.wantedScreenId = (int)ScreenID.Main;
 			bg = new RoundedRectangle(Rectangle.Empty);
 			bg.TexWidth = overlayTexWidth; 
 			bg.Color = ColorOverlay;
 			
 			Screen.colorStringSelected = Player.ColorOrangeDefault;
 			
-			for (int i = 0; i < 4; ++i)
+			for (int i = 0; i < Player.MaxPlayers; ++i)
 			{
 				additionalOverlays[i] = new RoundedRectangle(Rectangle.Empty);
 				additionalOverlays[i].Color = ColorOverlay;
@@ -151,7 +151,7 @@ namespace Basket
 			}
 
 			Screen.border = 0;
-			for (int i = 0; i < 4; ++i)
+			for (int i = 0; i < Player.MaxPlayers; ++i)
 			{
 				screensEnd[i] = new MenuScreen(0, "", draw2D, AlignX.Middle, defaultDeco, 1);
 				screensEnd[i].RatioXOverride = smallScreenRatioX(i);
@@ -194,7 +194,7 @@ namespace Basket
 			
 			Screen.border = (int)draw2D.ScreenSize.X /40;
 			
-			MenuScreen exitToMainMenu = new MenuScreen(5, "", draw2D, AlignX.Middle, defaultDeco, 2);
+			MenuScreen exitToMainMenu = new MenuScreen((int)ScreenID.Pause, "", draw2D, AlignX.Middle, defaultDeco, 2);
 			exitToMainMenu.AddEntry("Pause", -1);
 			exitToMainMenu.entries[exitToMainMenu.entries.Count - 1].Selectable = false;
 			exitToMainMenu.AddEntry("", -1);
@@ -287,7 +287,7 @@ namespace Basket
 		// Just allows exit button if we are on main main
 		public bool AllowExitButton
 		{
-			get { return this.AnyActivatedScreen && this.ActiveScreenId == 0; }
+			get { return this.AnyActivatedScreen && this.ActiveScreenId == (int)ScreenID.Main; }
 		}
 		
 		public void GotoExit()
@@ -452,7 +452,7 @@ namespace Basket
 			
 			if (ChooseAvatar.Enabled && ChooseAvatar.Type == ChooseAvatar.TypeValue.Multiplayer)
 			{
-				for (int i = 0; i < 4; ++i)
+				for (int i = 0; i < Player.MaxPlayers; ++i)
 				{
 				    
 					if (screensReady[i].HasToBeDrawn)
@@ -473,7 +473,7 @@ namespace Basket
 
 			if (ChooseAvatar.Enabled && ChooseAvatar.Type == ChooseAvatar.TypeValue.EndDunkContest)
 			{
-				for (int i = 0; i < 4; ++i)
+				for (int i = 0; i < Player.MaxPlayers; ++i)
 				{
 					if (screensEnd[i].HasToBeDrawn)
 					{
@@ -561,7 +561,7 @@ namespace Basket
 						List<Dunk.ContestResults.Result> orderedResults = Dunk.ContestResults.SortedResults;
 
 
-						for (int i = 0; i < 4; ++i)
+						for (int i = 0; i < Player.MaxPlayers; ++i)
 						{
 							if (Managers.dunk.IsDunkerInContest(i) && screensEnd[i].state == Screen.State.Deactivated)
 							{
@@ -571,7 +571,7 @@ namespace Basket
 							     
 							    bool found = false;
 
-							    for (int j = 0; !found && j < 4; ++j)
+							    for (int j = 0; !found && j < Player.MaxPlayers; ++j)
 									if (orderedResults[j].index == i)
 									{
 										index = j;
@@ -585,14 +585,14 @@ namespace Basket
 										}
 									}
 								
-								String res = Maximinus.Utils.newLine + (orderedResults[index].besttime == 99 ? "      XX" : "    " + (orderedResults[index].besttime * 1000).ToString("000") + " MS");
+								String res = Maximinus.Utils.newLine + (orderedResults[index].besttime == Dunk.ResponseTimeNone ? "      XX" : "    " + (orderedResults[index].besttime * 1000).ToString("000") + " MS");
 									
 								int borderSave = Screen.border;
 								
 								bool isFinalResult = Managers.dunk.CurrentMode == Dunk.Mode.ContestMulti && ranking == 0;
 								Screen.border = (int)draw2D.ScreenSize.X / (isFinalResult ? 50 : 80);
 								
-								String result =  (Managers.dunk.CurrentMode == Dunk.Mode.ContestMulti ? "    Rank " + (ranking+1).ToString("0") + Maximinus.Utils.newLine : "") + "Success " + orderedResults[index].DunkSucceded.ToString("0") + "/" + 3.ToString("0") + Maximinus.Utils.newLine + " Best Time" + res;
+								String result =  (Managers.dunk.CurrentMode == Dunk.Mode.ContestMulti ? "    Rank " + (ranking+1).ToString("0") + Maximinus.Utils.newLine : "") + "Success " + orderedResults[index].DunkSucceded.ToString("0") + "/" + Dunk.MaxShots.ToString("0") + Maximinus.Utils.newLine + " Best Time" + res;
 
 								screensEnd[i].RatioYOverride = isFinalResult ? 0.315f : 0.3f;
 								screensEnd[i].RatioXOverride = Managers.dunk.CurrentMode == Dunk.Mode.ContestMulti ? smallScreenRatioX(i) : 0.5f;
@@ -627,7 +627,7 @@ namespace Basket
 						{
 							timerStartMulti = null;
 
-							if (nbReady == 4 || deferredDunk)
+							if (nbReady == Player.MaxPlayers || deferredDunk)
 							{
 								base.HandleInput(ActionMenu.Desactivate);
 							}
@@ -635,7 +635,7 @@ namespace Basket
 							{
 								this.ChangeFocus((int)ScreenID.AddCPUPlayers);
 
-								for (int i = 0; i < 4; ++i)
+								for (int i = 0; i < Player.MaxPlayers; ++i)
 								{
 									if (screensReady[i].state == Screen.State.Activated || screensReady[i].state == Screen.State.Activating)
 										screensReady[i].Disable();	
@@ -651,7 +651,7 @@ namespace Basket
 
 				if (ChooseAvatar.Stopping)
 				{
-					for (int i = 0; i < 4; ++i)
+					for (int i = 0; i < Player.MaxPlayers; ++i)
 					{
 						if (screensReady[i].state == Screen.State.Activated || screensReady[i].state == Screen.State.Activating)
 							screensReady[i].Disable();	
@@ -727,7 +727,7 @@ namespace Basket
 				}
 			}
 
-			for (int i = 0; i < 4; ++i)
+			for (int i = 0; i < Player.MaxPlayers; ++i)
 			{
 				if (screensPressAToJoin[i].HasToBeDrawn)
 				{
@@ -954,7 +954,7 @@ namespace Basket
 
 					case ScreenID.AddCPUPlayers:
 						List<MenuEntryValue<string>> NumberOpponentsToAdd = new List<MenuEntryValue<string>>();
-						for (int i = 0; i < (4 - nbReady + 1); ++i)
+						for (int i = 0; i < (Player.MaxPlayers - nbReady + 1); ++i)
 						{
 							NumberOpponentsToAdd.Add(new MenuEntryValue<string>(i, i.ToString(), draw2D.Font, -1));
 

@@ -338,7 +338,7 @@ namespace Basket
 				}
 				else if(GameState.Current == GameState.ID.PLAYING_VERSUS)
 				{
-					for (int pIndex = 0; pIndex < 4; ++pIndex)
+					for (int pIndex = 0; pIndex < Player.MaxPlayers; ++pIndex)
 					{
 						var player = Player.ByIndex((PlayerIndex)pIndex);
 						if(player.Enabled && player.Control == Player.ControlType.Human)
@@ -356,7 +356,7 @@ namespace Basket
 			}
 			else if(Managers.dunk.Enabled)
 			{
-				for (int pIndex = 0; pIndex < 4; pIndex++)
+				for (int pIndex = 0; pIndex < Player.MaxPlayers; pIndex++)
 				{
 					var pIndexX = (PlayerIndex)pIndex;
 
@@ -396,7 +396,7 @@ namespace Basket
 					}
 					else // multiplayer
 					{
-						for (int pIndex = 0; pIndex < 4; pIndex++)
+						for (int pIndex = 0; pIndex < Player.MaxPlayers; pIndex++)
 						{
 							var pIndexX = (PlayerIndex)pIndex;
 

@@ -103,7 +103,7 @@ namespace Basket
             }
         }
 
-        private static CurrentDepthInfo[] DepthInfo = new CurrentDepthInfo[4]
+        private static CurrentDepthInfo[] DepthInfo = new CurrentDepthInfo[Player.MaxPlayers]
         {
             new CurrentDepthInfo(),new CurrentDepthInfo(),new CurrentDepthInfo(),new CurrentDepthInfo(),
         };
@@ -312,7 +312,7 @@ namespace Basket
             DepthInfo[indexP].enabled = true;
             DepthInfo[indexP].startTime = gameTime.TotalGameTime.TotalSeconds;
             DepthInfo[indexP].depth = 0;
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Player.MaxPlayers; i++)
             {
                 if (i != (int)pIndex && DepthInfo[i].enabled)
                     DepthInfo[i].depth += 0.2f;
