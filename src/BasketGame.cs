@@ -385,7 +385,7 @@ namespace Basket
                if (player.state.Current != PlayerState.ID.END_GAME && countdown.IsTimerStarted && countdown.IsTimerFinished
                   && player.state.Current != PlayerState.ID.SHOOTING &&
                   (player.state.Current != PlayerState.ID.WATCHING_SHOT ||
-                  (player.ball.Velo.Y < 0 && player.ball.Pos2D.Y < 6.9479723f || !player.ball.Alive)))
+                  (player.ball.Velo.Y < 0 && player.ball.Pos2D.Y < NetRing.CircleHeight - 4 * Ball.Radius || !player.ball.Alive)))
                      player.state.ChangeTo(PlayerState.ID.END_GAME);
 
                else if (GameState.IsPlaying && player.Enabled && player.state.IsPlaying) endGame = false;

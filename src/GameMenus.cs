@@ -118,7 +118,7 @@ namespace Basket
 
 			int overlayTexWidth = (int)draw2D.ScreenSize.X / 80;
 			
-			creditsDestRect = new Rectangle((int)(draw2D.ScreenSize.X * 0.6f), (int)(draw2D.ScreenSize.Y * 0.30000004f), (int)(draw2D.ScreenSize.X * 0.2f), (int)(draw2D.ScreenSize.X * 0.2f));
+			creditsDestRect = new Rectangle((int)(draw2D.ScreenSize.X * 0.6f), (int)(draw2D.ScreenSize.Y * 0.3f), (int)(draw2D.ScreenSize.X * 0.2f), (int)(draw2D.ScreenSize.X * 0.2f));
 
 			this.wantedScreenId = (int)ScreenID.Main;
 			bg = new RoundedRectangle(Rectangle.Empty);
