@@ -271,7 +271,7 @@ namespace Basket
                 case AnimID.Shooting_Jump:
                 case AnimID.Idle_Waiting:
                 case AnimID.Win:
-                case AvatarBasket.AnimID.Lose:
+                case AnimID.Lose:
                 case AnimID.LoseAlt1:
                 case AnimID.LoseAlt2:
                     return true;

@@ -1282,8 +1282,6 @@ namespace Basket
 			CreditsString = " Design & Execution by Sample Studio" + Maximinus.Utils.newLine + "   A one-man development studio" + Maximinus.Utils.newLine + "     from Sampleton" + Maximinus.Utils.newLine + Maximinus.Utils.newLine + "WEB         WWW.STUDIO.EXAMPLE" + Maximinus.Utils.newLine + "EMAIL      GAMES@STUDIO.EXAMPLE" + Maximinus.Utils.newLine + "YOUTUBE  STUDIOGAMES" + Maximinus.Utils.newLine + Maximinus.Utils.newLine + "Music : 'Style Funk' and 'Just Nasty'" + Maximinus.Utils.newLine + "by Alex Sample (music.example)" + Maximinus.Utils.newLine + Maximinus.Utils.newLine + "Buzzer sound FX: license Sampling Plus 1.0, author sampleuser" + Maximinus.Utils.newLine + Maximinus.Utils.newLine + "Font 1 : FM College Team, author Chris Sample" + Maximinus.Utils.newLine + "Font 2 : Komika Title Wide, author Vigilante Typeface Corporation" + Maximinus.Utils.newLine + "Font 3 : Pixel Splitter, author Jordan Sample";
 			creditsSourceRect = new Rectangle(0, 0, 520, 520);
 			defaultDeco = true;
-
-			ColorOverlay = Player.ColorOrangeDefault;
 		}
 
 	}
