@@ -70,7 +70,7 @@ namespace Basket {
                 renderer.Projection = BasketGame.cam.ProjMatrix;
 
                 Matrix world = Matrix.CreateScale(3.85f) * Matrix.CreateRotationY(MathHelper.Pi) *
-                                 Matrix.CreateTranslation(clientPos);
+                               Matrix.CreateTranslation(clientPos);
                 renderer.World = world;
 
                 renderers.Add(renderer);
