@@ -518,7 +518,7 @@ namespace Basket
 
 			if (isLoading)
 			{
-				int newDots = ((int)(gameTime.TotalGameTime.TotalSeconds * 2 - loadingStartTime)%4);
+				int newDots = ((int)((gameTime.TotalGameTime.TotalSeconds - loadingStartTime) * 2)%4);
 
 				if (newDots != loadingDots)
 				{

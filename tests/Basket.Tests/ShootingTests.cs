@@ -35,7 +35,14 @@ namespace Basket.Tests
         {
             ToMainMenu();
             MenuChoose(1);
+            GameState.LoadingFinished = false;
+            TickUntil(() => (int)Time.TotalGameTime.TotalSeconds % 4 == 1);
             MenuChoose(0);
+            string loading = SpriteBatch.LastScreen;
+            Tick(30);
+            GameState.LoadingFinished = true;
+            Assert.Contains("[Loading]", loading);
+            Assert.Contains("[Loading .]", SpriteBatch.LastScreen);
             ChooseAvatarAndPlay();
             Player player = Player.GetSinglePlayer;
             Assert.Equal(GameState.ID.PLAYING_SOLO, GameState.Current);
