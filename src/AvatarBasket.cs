@@ -413,8 +413,9 @@ namespace Basket
                 else if (WalkOrRun
                     && CurentAnimFinished)
                 {
+                    int loopCount = CurrentAnimLoopCount;
                     GotoAnimState(currentType);
-                    CurrentAnimLoopCount++;
+                    CurrentAnimLoopCount = loopCount + 1;
                 }
             }
         }

@@ -23,6 +23,8 @@ namespace Basket.Tests
             TickUntil(() => Shows("Models/ChooseAvatarSolo") && Managers.menus.AnyActivatedScreen);
             Press(Buttons.A);
             TickUntil(() => Shows("Dunk 1 / Get Ready"));
+            AvatarBasket avatar = Player.GetSinglePlayer.avatar;
+            TickUntil(() => avatar.CurrentType == AvatarBasket.AnimID.Run && avatar.LoopCount >= 1);
             AnswerPrompt(true);
             AnswerPrompt(true);
             TickUntil(() => Shows("Dunk 2 / Get Ready"));
