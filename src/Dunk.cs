@@ -75,6 +75,7 @@ namespace Basket
             {
                 int i = r2.DunkSucceded.CompareTo(r1.DunkSucceded);
                 if (i != 0) return i;
+                if (r1.besttime == -1f || r2.besttime == -1f) return r2.besttime.CompareTo(r1.besttime);
                 return r1.besttime.CompareTo(r2.besttime);
             }
         } // ContestResults

@@ -285,6 +285,10 @@ namespace Basket.Tests
                 Assert.Equal(new[] { 1, 2, 0, 3 }, sorted.Select(r => r.index));
                 Assert.Equal(new[] { 3, 2, 2, 0 }, sorted.Select(r => r.DunkSucceded));
                 Assert.Equal(new[] { 0.9f, 0.3f, 0.45f, 99f }, sorted.Select(r => r.besttime));
+
+                Dunk.ContestResults.Reset();
+                Dunk.ContestResults.AddResult(2, 0, false, 0.5f);
+                Assert.Equal(2, Dunk.ContestResults.SortedResults[0].index);
             }
             finally
             {
