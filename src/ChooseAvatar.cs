@@ -70,7 +70,7 @@ namespace Basket
 		public static void Stop(GameTime gameTime)
 		{
 			stopping = true;
-			startTimeSeconds = gameTime.TotalGameTime.TotalSeconds;
+			startTimeSeconds = gameTime.TotalGameTime.TotalSeconds - (1 - ratio) * transitionSeconds;
 		}
 		public static Vector3 CameraPos(Vector3 startPos) // does not take into account camera interior vertigo/delicate positions
 		{
