@@ -220,6 +220,12 @@ namespace Basket
 
 		public void render(Matrix viewMat, Matrix projMat, Vector3 lightDir, bool useTransform, Matrix transform, bool invertNet)
 		{
+			if(invertNet)
+			{
+				render(viewMat, projMat, lightDir, true,
+					Matrix.CreateRotationY((float)Math.PI) * Matrix.CreateTranslation(80.0f, 0.0f, 0.0f), false);
+			}
+			
 			if(useTransform)
 			{
 				for(int i=0;i<lines.Count;i++)
@@ -227,12 +233,6 @@ namespace Basket
 					transformed[i].Position = Vector3.Transform(lines[i].Position, transform);
 					transformed[i].Color = lines[i].Color;
 				}
-			}
-			
-			if(invertNet)
-			{
-				render(viewMat, projMat, lightDir, true,
-					Matrix.CreateRotationY((float)Math.PI) * Matrix.CreateTranslation(80.0f, 0.0f, 0.0f), false);
 			}
 			
 			effect.View = viewMat;
